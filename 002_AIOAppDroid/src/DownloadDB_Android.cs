@@ -1,0 +1,111 @@
+using AIO_App.Helpers;
+using AIO_App.Models;
+using System;
+using System.ComponentModel;
+using System.IO;
+using System.Net;
+using System.Threading.Tasks;
+
+namespace AIO_App.Droid
+{
+    /// <summary>
+    /// Downloads one file into Documents/Download, reports progress through i_progress and the
+    /// result through OnFileDownloaded.
+    /// </summary>
+    class DownloadDB_Android : BaseViewModel, IDownloadDB
+    {
+        public event EventHandler<DownloadEventArgs> OnFileDownloaded;
+
+        private int _i_progress;
+
+        public bool b_downloading { get; set; }
+
+        public int i_progress
+        {
+            get { return _i_progress; }
+            set { SetProperty(ref _i_progress, value); }
+        }
+
+        public string str_name { get; set; }
+
+        public void DownloadFile(string url)
+        {
+            b_downloading = true;
+
+            string docsPath = Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments);
+            string downloadPath = Path.Combine(docsPath, "Download");
+
+            // CreateDirectory does nothing if the folder already exists.
+            Directory.CreateDirectory(downloadPath);
+
+            // A HEAD request checks that the file exists without fetching its body.
+            var requestHtml = (HttpWebRequest)HttpWebRequest.Create(url);
+            requestHtml.Method = "HEAD";
+
+            // This is thrown before the try block, so in this case OnFileDownloaded is not raised
+            // and b_downloading stays true.
+            if (((HttpWebResponse)requestHtml.GetResponse()).StatusCode == HttpStatusCode.NotFound)
+                throw new DLFileNotFoundException();
+
+            try
+            {
+                WebClient webClient = new WebClient();
+
+                // The local name is the last segment of the URL, so a later download of the same
+                // name overwrites the earlier file.
+                string filename = Path.Combine(downloadPath, Path.GetFileName(url));
+
+                if (File.Exists(filename))
+                    File.Delete(filename);
+
+
+                webClient.DownloadFileCompleted += new AsyncCompletedEventHandler(Completed);
+                webClient.DownloadProgressChanged += (s, e) =>
+                {
+                    i_progress = e.ProgressPercentage;
+                };
+                // The target path travels with the WebClient so Completed can report it without
+                // shared state.
+                webClient.QueryString.Add("path", filename);
+                // Returns at once; success or failure arrives later through Completed.
+                webClient.DownloadFileAsync(new Uri(url), filename);
+            }
+            catch (Exception) {
+                if (OnFileDownloaded != null)
+                {
+                    OnFileDownloaded(this, new DownloadEventArgs(false, ""));
+                }
+                b_downloading = false;
+            }
+        }
+
+
+        private void Completed(object sender, AsyncCompletedEventArgs e)
+        {
+            if (e.Error != null)
+            {
+                if (OnFileDownloaded != null)
+                {
+                    // Handlers run on a thread-pool thread, so UI updates in them must be
+                    // marshalled back to the main thread.
+                    Task.Run(() =>
+                    {
+                        OnFileDownloaded(this, new DownloadEventArgs(false, ""));
+                    });
+                }
+            }
+            else
+            {
+                if (OnFileDownloaded != null)
+                {
+                    Task.Run(() =>
+                    {
+                        OnFileDownloaded(this, new DownloadEventArgs(true, (sender as WebClient).QueryString["path"]));
+                    }); ;
+
+                }
+            }
+            b_downloading = false;
+        }
+    }
+}

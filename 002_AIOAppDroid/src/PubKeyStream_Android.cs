@@ -1,0 +1,15 @@
+using AIO_App.Helpers;
+using Android.App;
+using System.IO;
+
+namespace AIO_App.Droid
+{
+    class PubKeyStream_Android : IPubKeyStream
+    {
+        public Stream Get()
+        {
+            // The caller owns the returned asset stream and must dispose it.
+            return Application.Context.Assets.Open("LCPUBK.xml");
+        }
+    }
+}

@@ -1,0 +1,15 @@
+using AIO_App.Helpers;
+using Android.App;
+using System.IO;
+
+namespace AIO_App.Droid
+{
+    public class ShopStream_Android : IShopStrem
+    {
+        public Stream Get()
+        {
+            // The caller owns the returned asset stream and must dispose it.
+            return Application.Context.Assets.Open("ShopDB.xml");
+        }
+    }
+}
