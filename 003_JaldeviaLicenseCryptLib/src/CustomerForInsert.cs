@@ -6,6 +6,7 @@ namespace Jaldevia.LicenseCryptLib
         e_adminUser = 2,
         e_superAdmin = 3,
         e_noLoginUser = 4,
+        mobile = 5,
     }
     public class CustomerForInsert
     {

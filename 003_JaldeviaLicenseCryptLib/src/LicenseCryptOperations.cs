@@ -27,6 +27,9 @@ namespace Jaldevia.LicenseCryptLib
 
         bool init;
 
+        // The licence server's address: the environment variable LICENSE_SERVER_URL, else the fixed address.
+        public static string ServerAddress => Environment.GetEnvironmentVariable("LICENSE_SERVER_URL") ?? "http://10.1.8.131/";
+
         public LicenseCryptOperations()
         {         
             RSA =new RSACryptoServiceProvider(2048);
@@ -158,7 +161,7 @@ namespace Jaldevia.LicenseCryptLib
             ActivationRequest actReq = new ActivationRequest(pubk, cfi, TargetApplicationType.e_app, act);
 
             string request = JsonConvert.SerializeObject(actReq);
-            RestClient client = new RestClient(new RestClientOptions("http://10.1.8.131/"));
+            RestClient client = new RestClient(new RestClientOptions(ServerAddress));
             var req = new RestRequest("activation", Method.Post);
             req.RequestFormat = DataFormat.Json;
             req.AddBody(request);

@@ -51,7 +51,7 @@ public partial class RegisterPopupPage
 
         SerialEntry.Placeholder = str_CodePrefix + "-xxxxx-xxxxx-xxxxx-xxxxx";
 
-        client.BaseAddress = new Uri("http://10.1.8.131/");
+        client.BaseAddress = new Uri(LicenseCryptOperations.ServerAddress);
     }
     #endregion
 
