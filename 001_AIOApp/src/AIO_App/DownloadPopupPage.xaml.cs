@@ -1,4 +1,6 @@
+#if ANDROID
 using Android.Content.PM;
+#endif
 using Mopups.Pages;
 using AIO_App.Helpers;
 using AIO_App.Models;
@@ -95,8 +97,10 @@ public partial class DownloadPopupPage : PopupPage
         base.OnAppearing();
         if (DeviceInfo.Idiom == DeviceIdiom.Phone)
         {
+#if ANDROID
             SOToRestore = Platform.CurrentActivity.RequestedOrientation;
             Platform.CurrentActivity.RequestedOrientation = ScreenOrientation.Portrait;
+#endif
         }
     }
 
@@ -105,8 +109,10 @@ public partial class DownloadPopupPage : PopupPage
         base.OnDisappearing();
         if (DeviceInfo.Idiom == DeviceIdiom.Phone)
         {
+#if ANDROID
             if (SOToRestore is ScreenOrientation SO)
                 Platform.CurrentActivity.RequestedOrientation = SO;
+#endif
         }
     }
 

@@ -254,7 +254,9 @@ public partial class EntryPage : ToolBarPresetsPage
         {
             if (view is MyWebView)
             {
+#if ANDROID
                 handler.PlatformView.Settings.AllowFileAccess = true;
+#endif
             }
         });
     }

@@ -310,7 +310,7 @@ public partial class ImportPage : ContentPage
             }
 
             // Done! Write to Database! //                    
-            connection.Insert(new uAct() { k = Crypto.Encrypt("OWN∑Active", "ENCRYPTION_KEY_PLACEHOLDER") });
+            connection.Insert(new uAct() { k = Crypto.Encrypt("OWN∑Active", "CRYPTO_KEY_PLACEHOLDER") });
 
             String str_message = AIO_AppMaui.Resources.Texts.creation_success;
             try
@@ -355,8 +355,8 @@ public partial class ImportPage : ContentPage
                 {
                     str_cssName = str_generalName;
                 }
-                AIO_App.Helpers.Database newDatabase = new AIO_App.Helpers.Database(LVM.s_selectedSrcLang, LVM.s_selectedTarLang, str_generalName, DBNameEntry.Text, str_imgFileName, str_cssName, str_generalName, true, false, true, Crypto.Encrypt(str_generalName + "∑Active", "ENCRYPTION_KEY_PLACEHOLDER"), "", false);
-                newDatabase.ActivationReq = Crypto.Encrypt(str_generalName + "∑false", "ENCRYPTION_KEY_PLACEHOLDER");
+                AIO_App.Helpers.Database newDatabase = new AIO_App.Helpers.Database(LVM.s_selectedSrcLang, LVM.s_selectedTarLang, str_generalName, DBNameEntry.Text, str_imgFileName, str_cssName, str_generalName, true, false, true, Crypto.Encrypt(str_generalName + "∑Active", "CRYPTO_KEY_PLACEHOLDER"), "", false);
+                newDatabase.ActivationReq = Crypto.Encrypt(str_generalName + "∑false", "CRYPTO_KEY_PLACEHOLDER");
                 MVM.databaseModel.AddNewDatabase(newDatabase);
 
                 // MOVE CSS-FILE //

@@ -23,6 +23,7 @@ public partial class ImportTabbedPage : Microsoft.Maui.Controls.TabbedPage
 
         Children.Add(new ShopPage(MVM));
         Children.Add(new ImportPage(MVM));
+        Children.Add(new OfflineImportPage(MVM));
         
         BarBackgroundColor = Color.FromArgb("#751742");
         BarTextColor = Color.FromArgb("#ffffff");

@@ -72,7 +72,9 @@ public partial class ImpressumPopupPage
         {
             if (View is MyWebView)
             {
+#if ANDROID
                 Handler.PlatformView.Settings.AllowFileAccess = true;
+#endif
             }
         });
     }

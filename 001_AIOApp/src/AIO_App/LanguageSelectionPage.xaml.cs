@@ -129,7 +129,7 @@ public partial class LanguageSelectionPage : ContentPage
         {
             for (int i = 1; i < LVM.LanguageList.Count + 1; i++)
             {
-                Frame LanPair = (FindByName<StackLayout>("LanCell" + i + "0") as StackLayout).Parent as Frame;
+                Frame LanPair = (this.FindByName<StackLayout>("LanCell" + i + "0") as StackLayout).Parent as Frame;
                 if (LanPair.BackgroundColor == Colors.Green && LanPair != ClickedFrame)
                 {
                     LanPair.BackgroundColor = null;
@@ -144,13 +144,13 @@ public partial class LanguageSelectionPage : ContentPage
             {
                 // The image file name is the language key and must equal the s_path assigned in
                 // the constructor, because DBExists and the Select calls are given these values.
-                str_srcFilter = (((ClickedFrame.Children[0] as StackLayout).Children[0] as Image).Source as FileImageSource).File.ToString();
+                str_srcFilter = (((ClickedFrame.Content as StackLayout).Children[0] as Image).Source as FileImageSource).File.ToString();
             }
             else
             {
                 // In multi mode a tap toggles membership. Add and Remove stay paired because the
                 // colour flips on every tap.
-                ActiveSrcLangList.Add((((ClickedFrame.Children[0] as StackLayout).Children[0] as Image).Source as FileImageSource).File.ToString());
+                ActiveSrcLangList.Add((((ClickedFrame.Content as StackLayout).Children[0] as Image).Source as FileImageSource).File.ToString());
             }
         }
         else
@@ -162,7 +162,7 @@ public partial class LanguageSelectionPage : ContentPage
             }
             else
             {
-                ActiveSrcLangList.Remove((((ClickedFrame.Children[0] as StackLayout).Children[0] as Image).Source as FileImageSource).File.ToString());
+                ActiveSrcLangList.Remove((((ClickedFrame.Content as StackLayout).Children[0] as Image).Source as FileImageSource).File.ToString());
             }
         }
     }
@@ -187,7 +187,7 @@ public partial class LanguageSelectionPage : ContentPage
         {
             for (int i = 1; i < LVM.LanguageList.Count + 1; i++)
             {
-                Frame LanPair = (FindByName<StackLayout>("LanCell" + i + "1") as StackLayout).Parent as Frame;
+                Frame LanPair = (this.FindByName<StackLayout>("LanCell" + i + "1") as StackLayout).Parent as Frame;
                 if (LanPair.BackgroundColor == Colors.Green && LanPair != ClickedFrame)
                 {
                     LanPair.BackgroundColor = null;
@@ -200,11 +200,11 @@ public partial class LanguageSelectionPage : ContentPage
             ClickedFrame.BackgroundColor = Colors.Green;
             if (b_langFilter)
             {
-                str_tarFilter = (((ClickedFrame.Children[0] as StackLayout).Children[0] as Image).Source as FileImageSource).File.ToString();
+                str_tarFilter = (((ClickedFrame.Content as StackLayout).Children[0] as Image).Source as FileImageSource).File.ToString();
             }
             else
             {
-                ActiveTarLangList.Add((((ClickedFrame.Children[0] as StackLayout).Children[0] as Image).Source as FileImageSource).File.ToString());
+                ActiveTarLangList.Add((((ClickedFrame.Content as StackLayout).Children[0] as Image).Source as FileImageSource).File.ToString());
             }
         }
         else
@@ -216,7 +216,7 @@ public partial class LanguageSelectionPage : ContentPage
             }
             else
             {
-                ActiveTarLangList.Remove((((ClickedFrame.Children[0] as StackLayout).Children[0] as Image).Source as FileImageSource).File.ToString());
+                ActiveTarLangList.Remove((((ClickedFrame.Content as StackLayout).Children[0] as Image).Source as FileImageSource).File.ToString());
             }
         }
 
@@ -249,12 +249,12 @@ public partial class LanguageSelectionPage : ContentPage
         // remove selection
         for (int i = 1; i < LVM.LanguageList.Count + 1; i++)
         {
-            Frame LanPair = (FindByName<StackLayout>("LanCell" + i + "0") as StackLayout).Parent as Frame;
+            Frame LanPair = (this.FindByName<StackLayout>("LanCell" + i + "0") as StackLayout).Parent as Frame;
             if (LanPair.BackgroundColor == Colors.Green)
             {
                 LanPair.BackgroundColor = null;
             }
-            LanPair = (FindByName<StackLayout>("LanCell" + i + "1") as StackLayout).Parent as Frame;
+            LanPair = (this.FindByName<StackLayout>("LanCell" + i + "1") as StackLayout).Parent as Frame;
             if (LanPair.BackgroundColor == Colors.Green)
             {
                 LanPair.BackgroundColor = null;

@@ -4,16 +4,19 @@ using static Microsoft.Maui.Controls.PlatformConfiguration.AndroidSpecific.ListV
 using Microsoft.Maui.Controls.Xaml;
 using static AIO_App.Helpers.History;
 using AIO_App.Helpers;
-using AIO_App.DatabaseModel;
 using Microsoft.Maui.Platform;
 using Microsoft.Maui.Handlers;
+#if ANDROID
 using Android.Widget;
+#endif
 using static AIO_App.Helpers.ThumbNailHelper;
 using Microsoft.Maui.Devices;
 using AIO_App.Models;
-using static Android.Icu.Text.CaseMap;
 using Microsoft.Maui.Graphics.Text;
+#if ANDROID
+using static Android.Icu.Text.CaseMap;
 using Android.Content;
+#endif
 
 namespace AIO_App
 {
@@ -191,12 +194,14 @@ namespace AIO_App
             {
                 // Tints every ImageView inside the native search view black, which covers the
                 // search and clear icons.
+#if ANDROID
                 var imageViews = ((Android.Views.ViewGroup)h.PlatformView).GetChildrenOfType<ImageView>();
 
                 foreach (var imageView in imageViews)
                 {
                     imageView.SetColorFilter(Microsoft.Maui.Graphics.Colors.Black.ToPlatform());
                 }
+#endif
             });
         }
     }

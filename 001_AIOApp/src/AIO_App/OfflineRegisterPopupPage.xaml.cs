@@ -28,7 +28,7 @@ public partial class OfflineRegisterPopupPage
             .Decrypt(dbModel.databases.DbList
                 .Where(x => x.Folder == _unlockDB.FolderName)
                 .First()
-                .LicenseInfo, "SALT_PLACEHOLDER")
+                .LicenseInfo, "CRYPTO_KEY_PLACEHOLDER")
             .Split('∑');
         str_CodePrefix = info[1];
 
@@ -133,7 +133,7 @@ public partial class OfflineRegisterPopupPage
         // Set databases as active
         foreach (Database x in dbModel.databases.DbList.Where(x => x.Folder == unlockDB.FolderName))
         {
-            x.ActivationReq = Crypto.Encrypt(x.DB + "∑false", "SALT_PLACEHOLDER");
+            x.ActivationReq = Crypto.Encrypt(x.DB + "∑false", "CRYPTO_KEY_PLACEHOLDER");
             x.Active = true;
         }
 

@@ -29,7 +29,7 @@ public partial class RegisterPopupPage
         unlockDB = _unlockDB;
         databaseModel = _databaseModel;
 
-        var serial = Crypto.Decrypt(databaseModel.databases.DbList.Where(x => x.Folder == _unlockDB.FolderName).First().LicenseInfo, "ENCRYPTION_PASSWORD_PLACEHOLDER").Split('∑');
+        var serial = Crypto.Decrypt(databaseModel.databases.DbList.Where(x => x.Folder == _unlockDB.FolderName).First().LicenseInfo, "CRYPTO_KEY_PLACEHOLDER").Split('∑');
 
         str_CodePrefix = serial[1];
         SerialEntry.Text = string.Empty;
@@ -167,7 +167,7 @@ public partial class RegisterPopupPage
 
         foreach (var db in databaseModel.databases.DbList.Where(x => x.Folder == unlockDB.FolderName))
         {
-            db.ActivationReq = Crypto.Encrypt(db.DB + "∑false", "ENCRYPTION_PASSWORD_PLACEHOLDER");
+            db.ActivationReq = Crypto.Encrypt(db.DB + "∑false", "CRYPTO_KEY_PLACEHOLDER");
             db.Active = true;
         }
         databaseModel.SerializeSettings();

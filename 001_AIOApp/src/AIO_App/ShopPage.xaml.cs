@@ -204,10 +204,12 @@ public partial class ShopPage : ContentPage
     {
         SearchBarHandler.Mapper.AppendToMapping("LightSearch", (h, v) =>
         {
+#if ANDROID
             foreach (var imageView in h.PlatformView.GetChildrenOfType<Android.Widget.ImageView>())
             {
                 imageView.SetColorFilter(Colors.Black.ToPlatform());
             }
+#endif
         });
     }
 }

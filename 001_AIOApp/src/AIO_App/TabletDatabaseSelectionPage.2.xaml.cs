@@ -95,7 +95,7 @@ public partial class TabletDatabaseSelectionPage
 
         DatabaseListView = new ListView();
         DatabaseListView.ItemSelected += DatabaseListView_ItemSelected;
-        DatabaseListView.ItemTemplate = new DataTemplate(LoadDataTemplate);
+        DatabaseListView.ItemTemplate = CreateDatabaseItemTemplate();
 
         StackLayout databaseStack = new StackLayout
         {
@@ -198,7 +198,7 @@ public partial class TabletDatabaseSelectionPage
         FilterSwitch = new Switch();
         FilterSwitch.Toggled += FilterSwitch_Toggled;
         FilterSwitch.SetBinding(BindableObject.BindingContextProperty, "Settings", BindingMode.OneWay);
-        FilterSwitch.SetBinding(Switch.IsToggledProperty, "b_LanguageFilter");
+        FilterSwitch.SetBinding(Switch.IsToggledProperty, "b_LanguageFilter", BindingMode.OneWay);
 
         FilterLbl = new Label { Text = "PH: Filter databases by language selection" };
 

@@ -1,7 +1,6 @@
 namespace AIO_App;
 using Microsoft.Maui.Graphics;
 
-[XamlCompilation(XamlCompilationOptions.Compile)]
 public partial class TabletDatabaseSelectionPage : ContentPage
 {
 	private DataTemplate CreateDatabaseItemTemplate()
