@@ -20,7 +20,7 @@ namespace AIO_App.Droid
                 File.Delete(defaultIconPath); 
             }
 
-            using (Stream asset_Stream = Application.Context.Assets.Open("data.png"))
+            using (Stream asset_Stream = Android.App.Application.Context.Assets.Open("data.png"))
             {
                 using (FileStream fileStream = new FileStream(defaultIconPath, FileMode.CreateNew))
                 {

@@ -22,7 +22,7 @@ namespace AIO_App.Droid
             // Not awaited, so start-up continues while the permission dialog is shown.
             Permissions.RequestAsync<Permissions.StorageWrite>();
 
-            string deviceId = Settings.Secure.GetString(Application.Context.ContentResolver, Settings.Secure.AndroidId);
+            string deviceId = Settings.Secure.GetString(Android.App.Application.Context.ContentResolver, Settings.Secure.AndroidId);
             
             // The stored ID is always exactly 20 characters: shorter IDs are padded with '0', e.g.
             // a 16-character ID gains four zeros.

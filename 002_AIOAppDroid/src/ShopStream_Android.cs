@@ -9,7 +9,7 @@ namespace AIO_App.Droid
         public Stream Get()
         {
             // The caller owns the returned asset stream and must dispose it.
-            return Application.Context.Assets.Open("ShopDB.xml");
+            return Android.App.Application.Context.Assets.Open("ShopDB.xml");
         }
     }
 }

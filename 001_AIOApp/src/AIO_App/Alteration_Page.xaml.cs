@@ -101,7 +101,7 @@ public partial class AlterationPage : ContentPage
     {
         try
         {
-            m_iconData = await FilePicker.Default.PickAsync(PickOptions.Images);
+            m_iconData = await FilePicker.Default.PickAsync(new PickOptions { FileTypes = new FilePickerFileType(new Dictionary<DevicePlatform, IEnumerable<string>> { [DeviceInfo.Platform] = [DependencyService.Get<Helpers.IImageType>().Get()] }) });
 
             if (m_iconData == null)
                 return;

@@ -43,6 +43,7 @@ public partial class App : Application
     protected override void OnStart()
     {
         // Handle when your app starts
+        Helpers.Settings.Current.b_FinishedLoading = true;
     }
 
     protected override void OnSleep()

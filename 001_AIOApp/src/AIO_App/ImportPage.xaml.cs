@@ -764,7 +764,7 @@ public partial class ImportPage : ContentPage
     {
         try
         {
-            m_iconData = await FilePicker.PickAsync(PickOptions.Images);
+            m_iconData = await FilePicker.PickAsync(new PickOptions { FileTypes = new FilePickerFileType(new Dictionary<DevicePlatform, IEnumerable<string>> { [DeviceInfo.Platform] = [DependencyService.Get<IImageType>().Get()] }) });
             if (m_iconData == null) { return; }
 
             SelectedIconFileLbl.Text = m_iconData.FileName;

@@ -1,0 +1,14 @@
+// Stand-in for the Android launcher: the user taps the app's icon. Android starts the app
+// (MainApplication.OnCreate, then MainActivity.OnCreate and its resume), the main thread runs its
+// queued work until it is quiet, and then the screen's state is printed: the page stack, the modal
+// stack and the popup stack. Then the run ends.
+using AIO_App.Droid;
+using Android.Host;
+using Mopups.Services;
+
+AndroidHost.Start<MainApplication, MainActivity>();
+AndroidHost.RunMainThreadQueue();
+
+Console.WriteLine(AndroidHost.DescribeStacks());
+var popups = MopupService.Instance.PopupStack;
+Console.WriteLine("POPUPS: " + (popups.Count == 0 ? "(none)" : string.Join(" > ", popups.Select(p => p.GetType().Name))));

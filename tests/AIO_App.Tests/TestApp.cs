@@ -1,0 +1,80 @@
+using System.Text;
+using AIO_App.Droid;
+using AIO_App.Models;
+using Android.Host;
+using Mopups.Services;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace AIO_App.Tests;
+
+// Starts the app as the launcher does (stubs/Android's start sequence) in a fresh HOME, and keeps
+// what the app prints (ALERT, TOAST, OPEN, SAVED lines).
+public static class TestApp
+{
+    static readonly StringBuilder printed = new();
+    static readonly object gate = new();
+
+    static TestApp()
+    {
+        var original = Console.Out;
+        Console.SetOut(new Tee(original));
+    }
+
+    public static string Home { get; private set; }
+    public static string Library => Path.Combine(Home, "Library");
+    public static string Printed { get { lock (gate) return printed.ToString(); } }
+
+    /// <summary>A new, empty HOME; the stand-in settings are cleared.</summary>
+    public static string NewHome()
+    {
+        Home = Directory.CreateTempSubdirectory("aio-home-").FullName;
+        Environment.SetEnvironmentVariable("HOME", Home);
+        foreach (var name in new[] { "ANDROID_IDIOM", "ANDROID_PICK", "ANDROID_CLIPBOARD", "ANDROID_ALERT_ANSWER", "ANDROID_ID", "ANDROID_SAVE_DIR" })
+            Environment.SetEnvironmentVariable(name, null);
+        return Home;
+    }
+
+    /// <summary>Taps the app icon: starts the app in the current HOME (a new one when none is set).</summary>
+    public static MainViewModel Start(bool newHome = true)
+    {
+        if (newHome || Home == null)
+            NewHome();
+        MopupService.Instance.PopAllAsync(false).Wait();
+        lock (gate) printed.Clear();
+        AndroidHost.Start<MainApplication, MainActivity>();
+        return (MainViewModel)Microsoft.Maui.Controls.Application.Current.BindingContext;
+    }
+
+    public static NavigationPage Nav => (NavigationPage)AndroidHost.Window.Page;
+    public static IReadOnlyList<Page> Pages => Nav.Navigation.NavigationStack;
+    public static IReadOnlyList<Mopups.Pages.PopupPage> Popups => MopupService.Instance.PopupStack;
+
+    /// <summary>Runs the main thread until nothing more is queued.</summary>
+    public static void Settle() => AndroidHost.RunMainThreadQueue();
+
+    /// <summary>Runs the main thread until the condition holds; fails the test if it never does.</summary>
+    public static void WaitFor(Func<bool> condition, string what, int timeoutMilliseconds = 30000)
+    {
+        Assert.True(AndroidHost.RunUntil(condition, timeoutMilliseconds), "timed out waiting for " + what + "\n" + Printed);
+        Settle();
+    }
+
+    /// <summary>Taps the named button of a page, as the user's tap raises its Clicked.</summary>
+    public static void Tap(Element page, string buttonName)
+    {
+        var button = page.FindByName<Button>(buttonName);
+        Assert.NotNull(button);
+        button.SendClicked();
+        Settle();
+    }
+
+    sealed class Tee(TextWriter inner) : TextWriter
+    {
+        public override Encoding Encoding => inner.Encoding;
+        public override void Write(char value) { lock (gate) printed.Append(value); inner.Write(value); }
+        public override void Write(string value) { lock (gate) printed.Append(value); inner.Write(value); }
+        public override void WriteLine(string value) { lock (gate) printed.Append(value).Append('\n'); inner.WriteLine(value); }
+    }
+}
