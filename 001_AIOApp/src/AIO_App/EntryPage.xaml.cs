@@ -130,6 +130,7 @@ public partial class EntryPage : ToolBarPresetsPage
             else
             {
                 result.AddRange(mvm.databaseModel.GetLinkedEntry(str_url));
+                result.Add("</body></html>");
             }
             // Two items after both lookups is treated as no entry found; an error is shown and
             // nothing is added to the history.

@@ -364,7 +364,7 @@ public partial class ImportPage : ContentPage
                 if (!Directory.Exists(str_DbFolder)) { Directory.CreateDirectory(str_DbFolder); }
                 string str_CssFolder = Path.Combine(str_DbFolder, "css");
                 if (!Directory.Exists(str_CssFolder)) { Directory.CreateDirectory(str_CssFolder); }
-                str_CssFolder = Path.Combine(str_CssFolder, m_fileData.FileName.Substring(0, m_fileData.FileName.LastIndexOf('.')));
+                str_CssFolder = Path.Combine(str_CssFolder, str_generalName);
                 if (!Directory.Exists(str_CssFolder)) { Directory.CreateDirectory(str_CssFolder); }
                 if (!string.IsNullOrEmpty(newDatabase.CSS))
                 {
@@ -381,7 +381,7 @@ public partial class ImportPage : ContentPage
                 // COPY ICON //
                 string str_IconFolder = Path.Combine(str_DbFolder, "icon");
                 if (!Directory.Exists(str_IconFolder)) { Directory.CreateDirectory(str_IconFolder); }
-                str_IconFolder = Path.Combine(str_IconFolder, m_fileData.FileName.Substring(0, m_fileData.FileName.LastIndexOf('.')));
+                str_IconFolder = Path.Combine(str_IconFolder, str_generalName);
                 if (!Directory.Exists(str_IconFolder)) { Directory.CreateDirectory(str_IconFolder); }
                 if (!string.IsNullOrEmpty(newDatabase.Icon))
                 {

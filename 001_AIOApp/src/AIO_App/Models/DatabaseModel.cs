@@ -161,7 +161,8 @@ namespace AIO_App.Models
                         Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments), "..", "Library", "Databases");
 
             var names = string.Empty;
-            var removeDBs = new List<Database>() { removeDB };
+            // The selection pages pass a clone, so the list's own entry is the one removed.
+            var removeDBs = new List<Database>() { this.databases.DbList.Where(x => x.DB == removeDB.DB && x.Folder == removeDB.Folder).First() };
 
             // Every entry stored in the same folder is listed in the confirmation and removed with
             // it, because the folder is deleted as a whole.
@@ -627,11 +628,12 @@ namespace AIO_App.Models
             var query = new List<uKey>();
 
             bool b_test = false;
-            // The wildcard flag is read before normalisation, because RemoveAccents and the
-            // whitespace strip keep a leading '%' or '*' but the test has to see the raw input.
+            // A leading '%' or '*' asks for a substring search; it is dropped before normalisation,
+            // which would keep it as a literal character.
             if (str_word.StartsWith("%") || str_word.StartsWith("*"))
             {
                 b_test = true;
+                str_word = str_word.Substring(1);
             }
 
             // Keys in column n are compared in normalised form, so the term gets the same

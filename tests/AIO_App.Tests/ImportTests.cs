@@ -1,0 +1,156 @@
+using System.Xml.Serialization;
+using AIO_App.Helpers;
+using AIO_App.Models;
+using AIO_AppMaui.Resources;
+using Xunit;
+
+namespace AIO_App.Tests;
+
+// J2 own dictionary from a CSV (ImportPage) and J3 dictionary packages (ImportPage's ZIP branch,
+// OfflineImportPage through Importer).
+public class ImportTests
+{
+    const string Csv = "Haus;house\nBaum;tree\nKatze;cat\n";
+
+    static string Databases => Path.Combine(TestApp.Library, "Databases");
+
+    static List<Database> SettingsXml()
+    {
+        using var stream = File.OpenRead(Path.Combine(Databases, "settings.xml"));
+        return ((Databases)new XmlSerializer(typeof(Databases)).Deserialize(stream)).DbList;
+    }
+
+    static void Search(MainViewModel mvm, string text)
+    {
+        TestApp.Pages[0].FindByName<SearchBar>("sb1").Text = text;
+        TestApp.WaitFor(() => mvm.SearchResults?.Count > 0, "results for " + text);
+    }
+
+    // The user picks the CSV (then the files of the optional buttons, in order), names the
+    // dictionary, takes ';' and German → English, and taps create.
+    static void CreateFromCsv(MainViewModel mvm, string name, string[] picks, params string[] optionalButtons)
+    {
+        var page = TestData.ImportPage(mvm);
+        Environment.SetEnvironmentVariable("ANDROID_PICK", string.Join(":", picks));
+        TestApp.Tap(page, "FileSelectBtn");
+        foreach (var button in optionalButtons)
+            TestApp.Tap(page, button);
+        page.FindByName<Entry>("DBNameEntry").Text = name;
+        page.FindByName<Picker>("SeperatorPicker").SelectedItem = ";";
+        TestApp.Tap(page, "srcLanPicker");
+        TestData.TapRow<Language>(TestApp.Popups[^1], l => l.s_path == "de.gif");
+        TestApp.Tap(page, "tarLanPicker");
+        TestData.TapRow<Language>(TestApp.Popups[^1], l => l.s_path == "en.gif");
+        int printed = TestApp.Printed.Length;
+        TestApp.Tap(page, "DBCreationBtn");
+        TestApp.WaitFor(() => TestApp.Printed.IndexOf("ALERT ", printed) >= 0, "the import's alert");
+    }
+
+    [Fact]
+    public void ACsvNamedOtherThanItsFileBecomesASearchableDictionaryWithIconAndCss()
+    {
+        var mvm = TestApp.Start();
+        string icon = Path.Combine(AppContext.BaseDirectory, "Assets", "data.png");
+        CreateFromCsv(mvm, "Animals", new[] { TestData.WriteFile("words.csv", Csv), TestData.WriteFile("look.css", "b{color:red}"), icon }, "CssSelectBtn", "IconSelectBtn");
+        TestApp.WaitFor(() => TestApp.Pages[^1] is MainPage, "the import page to close");
+
+        Assert.Contains("ALERT " + Texts.alert_success + ": " + Texts.creation_success, TestApp.Printed);
+        Assert.True(File.Exists(Path.Combine(Databases, "Animals", "Animals.db")));
+        var db = Assert.Single(SettingsXml());
+        Assert.Equal(("Animals", "Animals", "de.gif", "en.gif", true), (db.Name, db.Folder, db.SourceLan, db.TargetLan, db.Active));
+        Assert.True(File.Exists(db.FullIconPath), db.FullIconPath);
+        Assert.Contains("css/Animals/Animals.css", mvm.databaseModel.GetStyleSheets());
+        Assert.True(File.Exists(Path.Combine(TestApp.Library, "img", "css", "Animals", "Animals.css")));
+
+        Search(mvm, "Baum");
+        Assert.Contains(mvm.SearchResults, r => r.str_Result == "Baum" && r.str_DBName == "Animals");
+    }
+
+    [Fact]
+    public void ATextFileIsRefused()
+    {
+        var mvm = TestApp.Start();
+        var page = TestData.ImportPage(mvm);
+        Environment.SetEnvironmentVariable("ANDROID_PICK", TestData.WriteFile("words.txt", Csv));
+        TestApp.Tap(page, "FileSelectBtn");
+        TestApp.Tap(page, "DBCreationBtn");
+
+        Assert.Contains("ALERT " + Texts.alert_error + ": " + Texts.error_format, TestApp.Printed);
+        Assert.Empty(SettingsXml());
+        Assert.Empty(Directory.GetDirectories(Databases));
+    }
+
+    [Fact]
+    public void ACsvWithOneColumnGivesNoEntries()
+    {
+        var mvm = TestApp.Start();
+        CreateFromCsv(mvm, "Flat", new[] { TestData.WriteFile("Flat.csv", "Haus,house\nBaum,tree\nKatze,cat\n") });
+
+        Assert.Contains("ALERT " + Texts.alert_error + ": " + Texts.error_noCsvEntries + "';'", TestApp.Printed);
+        Assert.False(File.Exists(Path.Combine(Databases, "Flat", "Flat.db")));
+        Assert.Empty(SettingsXml());
+        Assert.IsType<ImportTabbedPage>(TestApp.Pages[^1]);
+    }
+
+    [Fact]
+    public void ASecondCsvUnderAnExistingNameIsRefused()
+    {
+        var mvm = TestApp.Start();
+        TestData.ImportCsv(mvm, "Animals", Csv);
+        CreateFromCsv(mvm, "Animals", new[] { TestData.WriteFile("more.csv", Csv) });
+
+        Assert.Contains("ALERT " + Texts.alert_error + ": " + string.Format(Texts.error_duplicatedb, "Animals"), TestApp.Printed);
+        Assert.Single(SettingsXml());
+        Assert.IsType<ImportTabbedPage>(TestApp.Pages[^1]);
+    }
+
+    // What the code moves: .db and .html stay in Library/Databases/<zip name>/, the css goes to
+    // Library/img/css/<zip name>/, the icon to Library/img/icon/<zip name>/; the package's
+    // settings.xml is gone.
+    static void AssertPackageMoved(string folder, string db)
+    {
+        Assert.True(File.Exists(Path.Combine(Databases, folder, db + ".db")));
+        Assert.True(File.Exists(Path.Combine(Databases, folder, db + ".html")));
+        Assert.False(File.Exists(Path.Combine(Databases, folder, "settings.xml")));
+        Assert.True(File.Exists(Path.Combine(TestApp.Library, "img", "css", folder, "style.css")));
+        Assert.True(File.Exists(Path.Combine(TestApp.Library, "img", "icon", folder, "icon.png")));
+    }
+
+    [Fact]
+    public void AnActivePackageImportedOnImportPageIsSearchable()
+    {
+        var mvm = TestApp.Start();
+        string zip = TestData.MakeZip(Directory.CreateTempSubdirectory("aio-zips-").FullName, "pets", new TestData.Dict("Pets", "Pets", "de.gif", "en.gif", "Active", ("Hund", "<b>dog</b>")));
+        var page = TestData.ImportPage(mvm);
+        Environment.SetEnvironmentVariable("ANDROID_PICK", zip);
+        TestApp.Tap(page, "FileSelectBtn");
+        TestApp.Tap(page, "DBCreationBtn");
+        TestApp.WaitFor(() => TestApp.Pages[^1] is MainPage, "the import page to close");
+
+        Assert.Contains("ALERT " + Texts.alert_success + ": " + Texts.creation_success, TestApp.Printed);
+        AssertPackageMoved("pets", "Pets");
+        var db = Assert.Single(SettingsXml());
+        Assert.Equal(("Pets", "pets", true), (db.Name, db.Folder, db.Active));
+        Search(mvm, "Hund");
+        Assert.Contains(mvm.SearchResults, r => r.str_Result == "Hund" && r.str_DBName == "Pets");
+    }
+
+    [Fact]
+    public void ALicencedPackageImportedOfflineIsListedInactiveAndAsksForRegistration()
+    {
+        var mvm = TestApp.Start();
+        string zip = TestData.MakeZip(Directory.CreateTempSubdirectory("aio-zips-").FullName, "birds", new TestData.Dict("Birds", "Birds", "de.gif", "en.gif", "AIOBIR", ("Adler", "<b>eagle</b>")));
+        var page = ((ImportTabbedPage)TestApp.Pages[^1]).Children.OfType<OfflineImportPage>().Single();
+        Environment.SetEnvironmentVariable("ANDROID_PICK", zip);
+        TestApp.Tap(page, "FileSelectBtn");
+        TestApp.Tap(page, "DBImportBtn");
+        TestApp.WaitFor(() => TestApp.Popups.Any(p => p is RegisterListPopupPage), "the registration list");
+
+        Assert.Contains("ALERT " + Texts.alert_success + ": " + Texts.creation_success, TestApp.Printed);
+        AssertPackageMoved("birds", "Birds");
+        var db = Assert.Single(SettingsXml());
+        Assert.Equal(("Birds", "birds", false), (db.Name, db.Folder, db.Active));
+        Assert.False(mvm.databaseModel.databases.DbList.Single().Active);
+        Assert.Empty(mvm.databaseModel.SQLiteConnections);
+    }
+}
