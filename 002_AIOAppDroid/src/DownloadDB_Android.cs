@@ -86,9 +86,8 @@ namespace AIO_App.Droid
             {
                 if (OnFileDownloaded != null)
                 {
-                    // Handlers run on a thread-pool thread, so UI updates in them must be
-                    // marshalled back to the main thread.
-                    Task.Run(() =>
+                    // Handlers run on the main thread: they update the UI and the download queue.
+                    MainThread.BeginInvokeOnMainThread(() =>
                     {
                         OnFileDownloaded(this, new DownloadEventArgs(false, ""));
                     });
@@ -98,14 +97,14 @@ namespace AIO_App.Droid
             {
                 if (OnFileDownloaded != null)
                 {
-                    Task.Run(() =>
+                    MainThread.BeginInvokeOnMainThread(() =>
                     {
                         OnFileDownloaded(this, new DownloadEventArgs(true, (sender as WebClient).QueryString["path"]));
                     }); ;
 
                 }
             }
-            b_downloading = false;
+            // b_downloading stays true until the queue drops this download, so it is not started again.
         }
     }
 }

@@ -102,8 +102,7 @@ class ActivationZip
             }
 
             // Offers the finished archive to the user through the save dialog as UnlockZip.zip.
-            FileResult _FileResult = new FileResult(OutputFilePath);
-            FileSaver.Default.SaveAsync("UnlockZip.zip", _FileResult.OpenReadAsync().Result);
+            FileSaver.Default.SaveAsync("UnlockZip.zip", File.OpenRead(OutputFilePath));
 
         }
         catch (Exception ex)
