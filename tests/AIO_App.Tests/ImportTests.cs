@@ -121,14 +121,28 @@ public class ImportTests
     {
         var mvm = TestApp.Start();
         string zip = TestData.MakeZip(Directory.CreateTempSubdirectory("aio-zips-").FullName, "pets", new TestData.Dict("Pets", "Pets", "de.gif", "en.gif", "Active", ("Hund", "<b>dog</b>")));
-        var page = TestData.ImportPage(mvm);
-        Environment.SetEnvironmentVariable("ANDROID_PICK", zip);
-        TestApp.Tap(page, "FileSelectBtn");
-        TestApp.Tap(page, "DBCreationBtn");
-        TestApp.WaitFor(() => TestApp.Pages[^1] is MainPage, "the import page to close");
+        using (var package = new ICSharpCode.SharpZipLib.Zip.ZipFile(zip))
+        {
+            package.BeginUpdate();
+            package.AddDirectory("img/");
+            package.AddDirectory("img/pics/");
+            package.Add(Path.Combine(AppContext.BaseDirectory, "Assets", "data.png"), "img/pics/dog.png");
+            package.CommitUpdate();
+        }
+        // Imported twice: the second import replaces the first after the user confirms.
+        Environment.SetEnvironmentVariable("ANDROID_PICK", zip + ":" + zip);
+        for (int i = 0; i < 2; i++)
+        {
+            var page = TestData.ImportPage(mvm);
+            TestApp.Tap(page, "FileSelectBtn");
+            TestApp.Tap(page, "DBCreationBtn");
+            TestApp.WaitFor(() => TestApp.Pages[^1] is MainPage, "the import page to close");
+        }
 
         Assert.Contains("ALERT " + Texts.alert_success + ": " + Texts.creation_success, TestApp.Printed);
+        Assert.Contains("ALERT " + Texts.alert_message + ": " + string.Format(Texts.creation_existingDB, "Pets" + Environment.NewLine), TestApp.Printed);
         AssertPackageMoved("pets", "Pets");
+        Assert.True(File.Exists(Path.Combine(TestApp.Library, "img", "pics", "dog.png")));
         var db = Assert.Single(SettingsXml());
         Assert.Equal(("Pets", "pets", true), (db.Name, db.Folder, db.Active));
         Search(mvm, "Hund");

@@ -415,7 +415,7 @@ public partial class ImportPage : ContentPage
             // Check for duplciates in databases already before import
             if (Directory.GetFiles(str_thisFolder).Length > 0)
             {
-                List<AIO_App.Helpers.Database> oldDatabases = MVM.databaseModel.databases.DbList.Where(x => x.Folder == Path.GetDirectoryName(str_thisFolder)).ToList();
+                List<AIO_App.Helpers.Database> oldDatabases = MVM.databaseModel.databases.DbList.Where(x => x.Folder == Path.GetFileName(str_thisFolder)).ToList();
                 string str_oldDbs = string.Empty;
                 foreach(AIO_App.Helpers.Database oldDb in oldDatabases)
                 {
@@ -595,7 +595,7 @@ public partial class ImportPage : ContentPage
                 var list2 = Directory.GetDirectories(Path.Combine(str_thisFolder, "img")).ToList();
                 foreach (var item in list2)
                 {
-                    MoveDirectory.MoveDir(item, Path.Combine(str_DbFolder, Path.GetFileName(Path.GetDirectoryName(item))));
+                    MoveDirectory.MoveDir(item, Path.Combine(str_DbFolder, Path.GetFileName(item)));
                 }
                 Directory.Delete(Path.Combine(str_thisFolder, "img"));
             }
