@@ -20,38 +20,12 @@ public class ImportTests
         return ((Databases)new XmlSerializer(typeof(Databases)).Deserialize(stream)).DbList;
     }
 
-    static void Search(MainViewModel mvm, string text)
-    {
-        TestApp.Pages[0].FindByName<SearchBar>("sb1").Text = text;
-        TestApp.WaitFor(() => mvm.SearchResults?.Count > 0, "results for " + text);
-    }
-
-    // The user picks the CSV (then the files of the optional buttons, in order), names the
-    // dictionary, takes ';' and German → English, and taps create.
-    static void CreateFromCsv(MainViewModel mvm, string name, string[] picks, params string[] optionalButtons)
-    {
-        var page = TestData.ImportPage(mvm);
-        Environment.SetEnvironmentVariable("ANDROID_PICK", string.Join(":", picks));
-        TestApp.Tap(page, "FileSelectBtn");
-        foreach (var button in optionalButtons)
-            TestApp.Tap(page, button);
-        page.FindByName<Entry>("DBNameEntry").Text = name;
-        page.FindByName<Picker>("SeperatorPicker").SelectedItem = ";";
-        TestApp.Tap(page, "srcLanPicker");
-        TestData.TapRow<Language>(TestApp.Popups[^1], l => l.s_path == "de.gif");
-        TestApp.Tap(page, "tarLanPicker");
-        TestData.TapRow<Language>(TestApp.Popups[^1], l => l.s_path == "en.gif");
-        int printed = TestApp.Printed.Length;
-        TestApp.Tap(page, "DBCreationBtn");
-        TestApp.WaitFor(() => TestApp.Printed.IndexOf("ALERT ", printed) >= 0, "the import's alert");
-    }
-
     [Fact]
     public void ACsvNamedOtherThanItsFileBecomesASearchableDictionaryWithIconAndCss()
     {
         var mvm = TestApp.Start();
         string icon = Path.Combine(AppContext.BaseDirectory, "Assets", "data.png");
-        CreateFromCsv(mvm, "Animals", new[] { TestData.WriteFile("words.csv", Csv), TestData.WriteFile("look.css", "b{color:red}"), icon }, "CssSelectBtn", "IconSelectBtn");
+        TestData.FillImport(mvm, "Animals", new[] { TestData.WriteFile("words.csv", Csv), TestData.WriteFile("look.css", "b{color:red}"), icon }, optionalButtons: new[] { "CssSelectBtn", "IconSelectBtn" });
         TestApp.WaitFor(() => TestApp.Pages[^1] is MainPage, "the import page to close");
 
         Assert.Contains("ALERT " + Texts.alert_success + ": " + Texts.creation_success, TestApp.Printed);
@@ -62,8 +36,7 @@ public class ImportTests
         Assert.Contains("css/Animals/Animals.css", mvm.databaseModel.GetStyleSheets());
         Assert.True(File.Exists(Path.Combine(TestApp.Library, "img", "css", "Animals", "Animals.css")));
 
-        Search(mvm, "Baum");
-        Assert.Contains(mvm.SearchResults, r => r.str_Result == "Baum" && r.str_DBName == "Animals");
+        Assert.Contains("Baum@Animals", TestApp.Type(mvm, "Baum"));
     }
 
     [Fact]
@@ -84,7 +57,7 @@ public class ImportTests
     public void ACsvWithOneColumnGivesNoEntries()
     {
         var mvm = TestApp.Start();
-        CreateFromCsv(mvm, "Flat", new[] { TestData.WriteFile("Flat.csv", "Haus,house\nBaum,tree\nKatze,cat\n") });
+        TestData.FillImport(mvm, "Flat", new[] { TestData.WriteFile("Flat.csv", "Haus,house\nBaum,tree\nKatze,cat\n") });
 
         Assert.Contains("ALERT " + Texts.alert_error + ": " + Texts.error_noCsvEntries + "';'", TestApp.Printed);
         Assert.False(File.Exists(Path.Combine(Databases, "Flat", "Flat.db")));
@@ -97,7 +70,7 @@ public class ImportTests
     {
         var mvm = TestApp.Start();
         TestData.ImportCsv(mvm, "Animals", Csv);
-        CreateFromCsv(mvm, "Animals", new[] { TestData.WriteFile("more.csv", Csv) });
+        TestData.FillImport(mvm, "Animals", new[] { TestData.WriteFile("more.csv", Csv) });
 
         Assert.Contains("ALERT " + Texts.alert_error + ": " + string.Format(Texts.error_duplicatedb, "Animals"), TestApp.Printed);
         Assert.Single(SettingsXml());
@@ -145,8 +118,7 @@ public class ImportTests
         Assert.True(File.Exists(Path.Combine(TestApp.Library, "img", "pics", "dog.png")));
         var db = Assert.Single(SettingsXml());
         Assert.Equal(("Pets", "pets", true), (db.Name, db.Folder, db.Active));
-        Search(mvm, "Hund");
-        Assert.Contains(mvm.SearchResults, r => r.str_Result == "Hund" && r.str_DBName == "Pets");
+        Assert.Contains("Hund@Pets", TestApp.Type(mvm, "Hund"));
     }
 
     [Fact]

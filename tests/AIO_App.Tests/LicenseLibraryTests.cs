@@ -33,20 +33,13 @@ public class LicenseLibraryTests
         Assert.Throws<Exception>(() => lib.Decrypt("dGV4dA=="));
     }
 
-    static string Checksum(string body)
-    {
-        int sum = 0;
-        foreach (char c in body.Replace("-", "").ToUpper()) sum += c;
-        return (sum & 0xFF).ToString("X2").Replace("0", "1").Replace("O", "A");
-    }
-
     [Fact]
     public void SerialNumberChecksumIsChecked()
     {
         var lib = new LicenseCryptImpl();
         string body = "-AB3CD-EF4GH-JK5LM-NP6Q";
-        Assert.True(lib.CheckSerialNumber("DEEN" + body + Checksum(body)));
-        string wrong = Checksum(body) == "99" ? "98" : "99";
+        Assert.True(lib.CheckSerialNumber("DEEN" + body + TestData.Checksum(body)));
+        string wrong = TestData.Checksum(body) == "99" ? "98" : "99";
         Assert.False(lib.CheckSerialNumber("DEEN" + body + wrong));
     }
 

@@ -48,14 +48,6 @@ public class RegistrationTests
         Assert.Contains(TestApp.Popups, p => p is RegisterListPopupPage);
     }
 
-    // The checksum that LicenseCryptOperations.CheckSerialNumber expects (as in LicenseLibraryTests).
-    static string Checksum(string body)
-    {
-        int sum = 0;
-        foreach (char c in body.Replace("-", "").ToUpper()) sum += c;
-        return (sum & 0xFF).ToString("X2").Replace("0", "1").Replace("O", "A");
-    }
-
     [Fact]
     public void ADownloadNeedingRegistrationListsItAndBuyOpensItsShopLink()
     {
@@ -91,9 +83,9 @@ public class RegistrationTests
         Assert.NotNull(Environment.GetEnvironmentVariable("LICENSE_SERVER_URL"));
         var (mvm, list) = DownloadNeedingRegistration("DEEN25");
         string body = "-AB3CD-EF4GH-JK5LM-NP6";
-        Assert.True(new LicenseCryptImpl().CheckSerialNumber("DEEN25" + body + Checksum(body)));
+        Assert.True(new LicenseCryptImpl().CheckSerialNumber("DEEN25" + body + TestData.Checksum(body)));
 
-        EnterAndRegister(OpenFromRow<RegisterPopupPage>(list, Texts.trial_activate), "DEEN25" + body + Checksum(body));
+        EnterAndRegister(OpenFromRow<RegisterPopupPage>(list, Texts.trial_activate), "DEEN25" + body + TestData.Checksum(body));
         Assert.Contains("ALERT " + Texts.alert_error + ": " + Texts.error_generic, TestApp.Printed);
         AssertStillInactive(mvm);
     }

@@ -22,31 +22,11 @@ public class SearchTests
 
     static MainPage Main => (MainPage)TestApp.Pages[0];
 
-    // Does what the user does on the main thread and waits until the search it starts has replaced the results.
-    static List<string> Searched(MainViewModel mvm, Action userAction)
-    {
-        var before = mvm.SearchResults;
-        AndroidHost.RunOnMainThread(() => { userAction(); return Task.CompletedTask; });
-        TestApp.WaitFor(() => mvm.SearchResults != before, "the search");
-        return mvm.SearchResults.Select(r => r.str_Result + "@" + r.str_DBName).ToList();
-    }
-
-    static List<string> Type(MainViewModel mvm, string text) => Searched(mvm, () => Main.FindByName<SearchBar>("sb1").Text = text);
-
     static void Menu(Page page, string text) => ((IMenuItemController)page.ToolbarItems.Single(i => i.Text == text)).Activate();
 
     static void TapResult(MainViewModel mvm, string result)
     {
         Main.FindByName<ListView>("lv1").NotifyRowTapped(mvm.SearchResults.ToList().FindIndex(r => r.str_Result == result));
-        TestApp.Settle();
-    }
-
-    static void TapImage(Page page, string name)
-    {
-        var image = page.FindByName<View>(name);
-        var tap = image.GestureRecognizers.OfType<TapGestureRecognizer>().Single();
-        // What Android's tap on the view does (TapGestureRecognizer.SendTapped is internal).
-        typeof(TapGestureRecognizer).GetMethod("SendTapped", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(tap, new object[] { image, null });
         TestApp.Settle();
     }
 
@@ -67,28 +47,28 @@ public class SearchTests
     {
         var mvm = StartWithDictionaries();
 
-        Assert.Equal(new[] { "Haus@Alpha", "Haus@Beta", "Hausboot@Alpha", "Haustür@Beta" }, Type(mvm, "haus"));
-        Assert.Equal(new[] { "a@Alpha" }, Type(mvm, "a"));
+        Assert.Equal(new[] { "Haus@Alpha", "Haus@Beta", "Hausboot@Alpha", "Haustür@Beta" }, TestApp.Type(mvm, "haus"));
+        Assert.Equal(new[] { "a@Alpha" }, TestApp.Type(mvm, "a"));
         var substring = new[] { "Baumhaus@Alpha", "Haus@Alpha", "Haus@Beta", "Hausboot@Alpha", "Haustür@Beta" };
-        Assert.Equal(substring, Type(mvm, "*haus"));
-        Assert.Equal(substring, Type(mvm, "%haus"));
+        Assert.Equal(substring, TestApp.Type(mvm, "*haus"));
+        Assert.Equal(substring, TestApp.Type(mvm, "%haus"));
     }
 
     [Fact]
     public void AndThenOrFromTheToolbarChangeTheResultsOfTheSameWordsAndClearTheHistory()
     {
         var mvm = StartWithDictionaries();
-        Assert.Empty(Type(mvm, "boot haus"));
+        Assert.Empty(TestApp.Type(mvm, "boot haus"));
 
         Menu(Main, Texts.menu_settings);
-        Assert.Equal(new[] { "Hausboot@Alpha" }, Searched(mvm, () => TestData.TapRow<string>(TestApp.Popups[^1], o => o == Texts.settings_and)));
+        Assert.Equal(new[] { "Hausboot@Alpha" }, TestApp.Searched(mvm, () => TestData.TapRow<string>(TestApp.Popups[^1], o => o == Texts.settings_and)));
         TapResult(mvm, "Hausboot");
         TestApp.Nav.PopAsync();
         TestApp.Settle();
         Assert.Single(History.HistoryItems);
 
         Menu(Main, Texts.menu_settings);
-        Assert.Equal(new[] { "Haus@Alpha", "Haus@Beta", "Hausboot@Alpha", "Haustür@Beta" }, Searched(mvm, () => TestData.TapRow<string>(TestApp.Popups[^1], o => o == Texts.settings_or)));
+        Assert.Equal(new[] { "Haus@Alpha", "Haus@Beta", "Hausboot@Alpha", "Haustür@Beta" }, TestApp.Searched(mvm, () => TestData.TapRow<string>(TestApp.Popups[^1], o => o == Texts.settings_or)));
         Assert.Empty(History.HistoryItems);
         Assert.Empty(TestApp.Popups);
     }
@@ -97,14 +77,14 @@ public class SearchTests
     public void ASelectedResultOpensItsEntriesWhoseArrowsAndLinksWorkAndOnATabletThePane()
     {
         var mvm = StartWithDictionaries();
-        Type(mvm, "wort");
+        TestApp.Type(mvm, "wort");
         TapResult(mvm, "Wort01");
         var entry = Assert.IsType<EntryPage>(TestApp.Pages[^1]);
         Assert.Contains("<p>w01</p>", Html(entry));
         Assert.Contains("<p>w15</p>", Html(entry));
         Assert.DoesNotContain("<p>w16</p>", Html(entry));
 
-        TapImage(entry, "img_right");
+        TestApp.TapView(entry.FindByName<View>("img_right"));
         Assert.Equal("Wort16", mvm.SearchResult_selectedItem.str_Result);
         Assert.Contains("<p>w16</p>", Html(entry));
         Assert.Contains("<p>w20</p>", Html(entry));
@@ -121,7 +101,7 @@ public class SearchTests
 
         Environment.SetEnvironmentVariable("ANDROID_IDIOM", "Tablet");
         mvm = TestApp.Start(newHome: false);
-        Type(mvm, "haus");
+        TestApp.Type(mvm, "haus");
         TapResult(mvm, "Hausboot");
         Assert.Single(TestApp.Pages);
         Assert.StartsWith("<!DOCTYPE html>", Html(Main));
@@ -134,23 +114,23 @@ public class SearchTests
     public void TheHistorySearchesAPickedPhraseAgainAndTheClipboardIsSearched()
     {
         var mvm = StartWithDictionaries();
-        Type(mvm, "haus");
+        TestApp.Type(mvm, "haus");
         TapResult(mvm, "Hausboot");
         TestApp.Nav.PopAsync();
         TestApp.Settle();
-        Type(mvm, "apfel");
+        TestApp.Type(mvm, "apfel");
 
         Menu(Main, Texts.menu_history);
         TestApp.Settle();
         var history = Assert.IsType<HistoryPopupPage>(TestApp.Popups[^1]);
         Assert.Equal(new[] { "Hausboot" }, History.HistoryItems.Select(h => h.Result.str_DisplayedResult));
-        Assert.Equal(new[] { "Haus@Alpha", "Haus@Beta", "Hausboot@Alpha", "Haustür@Beta" }, Searched(mvm, () => TestData.TapRow<HistoryItem>(history, h => true)));
+        Assert.Equal(new[] { "Haus@Alpha", "Haus@Beta", "Hausboot@Alpha", "Haustür@Beta" }, TestApp.Searched(mvm, () => TestData.TapRow<HistoryItem>(history, h => true)));
         Assert.Empty(TestApp.Popups);
         Assert.Contains("<p>houseboat</p>", Html(Assert.IsType<EntryPage>(TestApp.Pages[^1])));
 
         Environment.SetEnvironmentVariable("ANDROID_CLIPBOARD", "apfel");
         TestApp.Nav.PopAsync();
         TestApp.Settle();
-        Assert.Equal(new[] { "Apfel@Alpha" }, Searched(mvm, () => Menu(Main, Texts.search_clipboard)));
+        Assert.Equal(new[] { "Apfel@Alpha" }, TestApp.Searched(mvm, () => Menu(Main, Texts.search_clipboard)));
     }
 }

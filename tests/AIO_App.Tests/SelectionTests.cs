@@ -27,14 +27,6 @@ public class SelectionTests
         return mvm;
     }
 
-    // Raises the view's tap gesture as a tap on it does.
-    static void TapView(View view)
-    {
-        var recognizer = view.GestureRecognizers.OfType<TapGestureRecognizer>().Single();
-        typeof(TapGestureRecognizer).GetMethod("SendTapped", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(recognizer, [view, null]);
-        TestApp.Settle();
-    }
-
     // Taps the page's button that shows the text.
     static void TapText(Page page, string text)
     {
@@ -58,18 +50,11 @@ public class SelectionTests
     }
 
     // Types the word into MainPage's search bar; the dictionaries of the hits.
-    static string[] Search(MainViewModel mvm, string word)
-    {
-        var bar = TestApp.Pages[0].FindByName<SearchBar>("sb1");
-        bar.Text = "";
-        bar.Text = word;
-        TestApp.Settle();
-        return mvm.SearchResults.Select(r => r.str_DBName).Distinct().Order().ToArray();
-    }
+    static string[] Search(MainViewModel mvm, string word) => TestApp.Type(mvm, word).Select(r => r.Split('@')[1]).Distinct().Order().ToArray();
 
     static Page OpenDatabaseSelection()
     {
-        TapView(TestApp.Pages[0].FindByName<Image>("firstLangEnabled"));
+        TestApp.TapView(TestApp.Pages[0].FindByName<Image>("firstLangEnabled"));
         return TestApp.Pages[^1];
     }
 
@@ -124,10 +109,10 @@ public class SelectionTests
     {
         var mvm = StartWithTwo(tablet: false);
 
-        TapView(TestApp.Pages[0].FindByName<Image>("secondLangDisabled"));
+        TestApp.TapView(TestApp.Pages[0].FindByName<Image>("secondLangDisabled"));
         var page = Assert.IsType<LanguageSelectionPage>(TestApp.Pages[^1]);
         page.FindByName<Switch>("FilterSwitch").IsToggled = true;
-        TapView(page.FindByName<StackLayout>("LanCell20"));
+        TestApp.TapView(page.FindByName<StackLayout>("LanCell20"));
         TestApp.Tap(page, "ApplyButton");
 
         Assert.IsType<MainPage>(TestApp.Pages[^1]);

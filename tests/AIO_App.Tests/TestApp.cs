@@ -70,6 +70,31 @@ public static class TestApp
         Settle();
     }
 
+    /// <summary>Does what the user does on the main thread; waits until the search it starts has replaced the results.</summary>
+    public static List<string> Searched(MainViewModel mvm, Action userAction)
+    {
+        var before = mvm.SearchResults;
+        AndroidHost.RunOnMainThread(() => { userAction(); return Task.CompletedTask; });
+        WaitFor(() => mvm.SearchResults != before, "the search");
+        return mvm.SearchResults.Select(r => r.str_Result + "@" + r.str_DBName).ToList();
+    }
+
+    /// <summary>Types the text into MainPage's search bar (the search runs as the user types); the hits as result@dictionary.</summary>
+    public static List<string> Type(MainViewModel mvm, string text) => Searched(mvm, () =>
+    {
+        var bar = Pages[0].FindByName<SearchBar>("sb1");
+        bar.Text = "";
+        bar.Text = text;
+    });
+
+    /// <summary>Raises the view's tap gesture as a tap on it does (TapGestureRecognizer.SendTapped is internal).</summary>
+    public static void TapView(View view)
+    {
+        var recognizer = view.GestureRecognizers.OfType<TapGestureRecognizer>().Single();
+        typeof(TapGestureRecognizer).GetMethod("SendTapped", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(recognizer, [view, null]);
+        Settle();
+    }
+
     sealed class Tee(TextWriter inner) : TextWriter
     {
         public override Encoding Encoding => inner.Encoding;

@@ -41,22 +41,42 @@ public static class TestData
         TestApp.Settle();
     }
 
-    /// <summary>Imports a CSV through ImportPage as the user does: pick, name, separator, languages, create.</summary>
-    public static void ImportCsv(MainViewModel mvm, string name, string csv, string src = "de.gif", string tar = "en.gif", string iconPath = null)
+    /// <summary>
+    /// Fills ImportPage as the user does: picks the files (the CSV, then those of the optional
+    /// buttons, in order), names the dictionary, takes ';' and the languages, taps create, and waits
+    /// for the import's alert.
+    /// </summary>
+    public static void FillImport(MainViewModel mvm, string name, string[] picks, string src = "de.gif", string tar = "en.gif", params string[] optionalButtons)
     {
         var page = ImportPage(mvm);
-        Environment.SetEnvironmentVariable("ANDROID_PICK", WriteFile(name + ".csv", csv) + (iconPath == null ? "" : ":" + iconPath));
+        Environment.SetEnvironmentVariable("ANDROID_PICK", string.Join(":", picks));
         TestApp.Tap(page, "FileSelectBtn");
+        foreach (var button in optionalButtons)
+            TestApp.Tap(page, button);
         page.FindByName<Entry>("DBNameEntry").Text = name;
         page.FindByName<Picker>("SeperatorPicker").SelectedItem = ";";
         TestApp.Tap(page, "srcLanPicker");
         TapRow<Language>(TestApp.Popups[^1], l => l.s_path == src);
         TestApp.Tap(page, "tarLanPicker");
         TapRow<Language>(TestApp.Popups[^1], l => l.s_path == tar);
-        if (iconPath != null)
-            TestApp.Tap(page, "IconSelectBtn");
+        int printed = TestApp.Printed.Length;
         TestApp.Tap(page, "DBCreationBtn");
+        TestApp.WaitFor(() => TestApp.Printed.IndexOf("ALERT ", printed) >= 0, "the import's alert");
+    }
+
+    /// <summary>Imports a CSV through ImportPage and waits for the page to close.</summary>
+    public static void ImportCsv(MainViewModel mvm, string name, string csv, string src = "de.gif", string tar = "en.gif")
+    {
+        FillImport(mvm, name, new[] { WriteFile(name + ".csv", csv) }, src, tar);
         TestApp.WaitFor(() => TestApp.Pages[^1] is not ImportTabbedPage, "the import page to close");
+    }
+
+    /// <summary>The two checksum characters that LicenseCryptOperations.CheckSerialNumber expects after a serial's body.</summary>
+    public static string Checksum(string body)
+    {
+        int sum = 0;
+        foreach (char c in body.Replace("-", "").ToUpper()) sum += c;
+        return (sum & 0xFF).ToString("X2").Replace("0", "1").Replace("O", "A");
     }
 
     public record Dict(string DB, string Name, string Src, string Tar, string Licence, params (string Key, string Html)[] Entries);

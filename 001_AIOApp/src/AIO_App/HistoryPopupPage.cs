@@ -32,24 +32,7 @@ public class HistoryPopupPage : PopupPage
             Open(e.Item as HistoryItem);
         };
 
-        Content = new StackLayout
-        {
-            VerticalOptions = LayoutOptions.Center,
-            HorizontalOptions = LayoutOptions.Center,
-            Padding = new Thickness(50),
-            Children =
-            {
-                new StackLayout
-                {
-                    BackgroundColor = Colors.White,
-                    Children =
-                    {
-                        new Label { Text = Texts.menu_history, TextColor = Colors.Black, FontSize = 20, HorizontalTextAlignment = TextAlignment.Center },
-                        list
-                    }
-                }
-            }
-        };
+        Content = PopupBox.Create(Texts.menu_history, list, Colors.White, Colors.Black);
     }
 
     static async void Open(HistoryItem item)

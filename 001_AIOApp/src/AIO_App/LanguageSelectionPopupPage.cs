@@ -1,3 +1,4 @@
+using AIO_App.Helpers;
 using AIO_App.Models;
 using AIO_AppMaui.Resources;
 using Mopups.Pages;
@@ -35,23 +36,6 @@ public class LanguageSelectionPopupPage : PopupPage
             MopupService.Instance.PopAsync();
         };
 
-        Content = new StackLayout
-        {
-            VerticalOptions = LayoutOptions.Center,
-            HorizontalOptions = LayoutOptions.Center,
-            Padding = new Thickness(50),
-            Children =
-            {
-                new StackLayout
-                {
-                    BackgroundColor = Colors.White,
-                    Children =
-                    {
-                        new Label { Text = isSource ? Texts.import_srcLang : Texts.import_tarLang, TextColor = Colors.Black, HorizontalTextAlignment = TextAlignment.Center },
-                        list
-                    }
-                }
-            }
-        };
+        Content = PopupBox.Create(isSource ? Texts.import_srcLang : Texts.import_tarLang, list, Colors.White, Colors.Black);
     }
 }

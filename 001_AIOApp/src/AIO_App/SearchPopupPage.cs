@@ -1,3 +1,4 @@
+using AIO_App.Helpers;
 using AIO_App.Models;
 using AIO_AppMaui.Resources;
 using Mopups.Pages;
@@ -30,23 +31,6 @@ public class SearchPopupPage : PopupPage
         list.SetBinding(ListView.SelectedItemProperty, nameof(SearchPopupModel.Str_selectedSearchOption), BindingMode.TwoWay);
         list.ItemTapped += (sender, e) => MopupService.Instance.PopAsync();
 
-        Content = new StackLayout
-        {
-            VerticalOptions = LayoutOptions.Center,
-            HorizontalOptions = LayoutOptions.Center,
-            Padding = new Thickness(50),
-            Children =
-            {
-                new StackLayout
-                {
-                    BackgroundColor = model.BackgroundColor,
-                    Children =
-                    {
-                        new Label { Text = Texts.menu_settings, TextColor = model.TextColor, FontSize = 20, HorizontalTextAlignment = TextAlignment.Center },
-                        list
-                    }
-                }
-            }
-        };
+        Content = PopupBox.Create(Texts.menu_settings, list, model.BackgroundColor, model.TextColor);
     }
 }

@@ -25,4 +25,30 @@ namespace AIO_App.Helpers
             LineBreakMode = LineBreakMode.WordWrap;
         }
     }
+
+    /// <summary>
+    /// The list popups' layout: a box in the middle of the dimmed screen, its title above its
+    /// content.
+    /// </summary>
+    public static class PopupBox
+    {
+        public static View Create(string title, View content, Color background, Color text) => new StackLayout
+        {
+            VerticalOptions = LayoutOptions.Center,
+            HorizontalOptions = LayoutOptions.Center,
+            Padding = new Thickness(50),
+            Children =
+            {
+                new StackLayout
+                {
+                    BackgroundColor = background,
+                    Children =
+                    {
+                        new Label { Text = title, TextColor = text, FontSize = 20, HorizontalTextAlignment = TextAlignment.Center },
+                        content
+                    }
+                }
+            }
+        };
+    }
 }
