@@ -23,6 +23,17 @@ public class StartTests
     }
 
     [Fact]
+    public void WithADictionaryTheStartShowsTheSearchBarAndNoAlert()
+    {
+        TestData.ImportCsv(TestApp.Start(), "Mini", "Haus;house\nBaum;tree\nKatze;cat\n");
+        TestApp.Start(newHome: false);
+
+        Assert.DoesNotContain("ALERT", TestApp.Printed);
+        Assert.IsType<MainPage>(Assert.Single(TestApp.Pages));
+        Assert.True(TestApp.Pages[0].FindByName<View>("SearchBarStack").IsVisible);
+    }
+
+    [Fact]
     public void ANewDeviceIdIsCutToTwentyAndClearsTheRegistration()
     {
         TestApp.NewHome();
