@@ -75,4 +75,11 @@ public class HelpersTests
         Assert.Equal("Basis∑Active", Crypto.Decrypt(cipher, "CRYPTO_KEY_PLACEHOLDER"));
         Assert.Throws<CryptographicException>(() => Crypto.Decrypt(cipher, "another key"));
     }
+
+    [Fact]
+    public void RemoveAccentsFoldsAccentsLigaturesDigitsAndHyphens()
+    {
+        var model = TestApp.Start().databaseModel;
+        Assert.Equal("OEUVRESTRASSE  EL", model.RemoveAccents("Œuvre-Straße 12 éł"));
+    }
 }
