@@ -103,4 +103,15 @@ public class ShopTests
         Assert.Empty(mvm.downloads);
         Assert.Empty(mvm.databaseModel.databases.DbList);
     }
+
+    [Fact]
+    public void WithoutNetworkADownloadAlertsAndStartsNothing()
+    {
+        var mvm = StartIn("en-US");
+        Environment.SetEnvironmentVariable("ANDROID_NETWORK", "none");
+        Download("English-German Basic");
+
+        Assert.Contains("ALERT " + Texts.alert_error + ": " + Texts.error_dlstart + Environment.NewLine + Texts.error_dlnetwork, TestApp.Printed);
+        Assert.Empty(mvm.downloads);
+    }
 }

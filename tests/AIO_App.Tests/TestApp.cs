@@ -31,7 +31,7 @@ public static class TestApp
     {
         Home = Directory.CreateTempSubdirectory("aio-home-").FullName;
         Environment.SetEnvironmentVariable("HOME", Home);
-        foreach (var name in new[] { "ANDROID_IDIOM", "ANDROID_PICK", "ANDROID_CLIPBOARD", "ANDROID_ALERT_ANSWER", "ANDROID_ID", "ANDROID_SAVE_DIR" })
+        foreach (var name in new[] { "ANDROID_IDIOM", "ANDROID_PICK", "ANDROID_CLIPBOARD", "ANDROID_ALERT_ANSWER", "ANDROID_ID", "ANDROID_SAVE_DIR", "ANDROID_NETWORK" })
             Environment.SetEnvironmentVariable(name, null);
         return Home;
     }
