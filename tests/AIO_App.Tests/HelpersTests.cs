@@ -82,4 +82,17 @@ public class HelpersTests
         var model = TestApp.Start().databaseModel;
         Assert.Equal("OEUVRESTRASSE  EL", model.RemoveAccents("Œuvre-Straße 12 éł"));
     }
+
+    [Fact]
+    public void TheResourcesGiveTheirTexts()
+    {
+        foreach (var property in typeof(AIO_AppMaui.Resources.Texts).GetProperties().Where(p => p.PropertyType == typeof(string)))
+            Assert.False(string.IsNullOrEmpty((string)property.GetValue(null)), property.Name);
+        Assert.Equal("#00AE4D", AIO_AppMaui.Resources.colors.ToolBarColor);
+        // Flags pair with languages (at most the 11 rows of the language pages); links with dictionary folders.
+        var languages = AIO_AppMaui.Resources.values.Languages.Split(';');
+        Assert.InRange(languages.Length, 1, 11);
+        Assert.Equal(languages.Length, AIO_AppMaui.Resources.values.Paths.Split(';').Length);
+        Assert.Equal(AIO_AppMaui.Resources.values.Dicts.Split(';').Length, AIO_AppMaui.Resources.values.Links.Split(';').Length);
+    }
 }
