@@ -42,10 +42,15 @@ namespace AIO_App.Droid
             var requestHtml = (HttpWebRequest)HttpWebRequest.Create(url);
             requestHtml.Method = "HEAD";
 
-            // This is thrown before the try block, so in this case OnFileDownloaded is not raised
-            // and b_downloading stays true.
-            if (((HttpWebResponse)requestHtml.GetResponse()).StatusCode == HttpStatusCode.NotFound)
-                throw new DLFileNotFoundException();
+            // A not-found answer comes as a WebException that carries the response. This is
+            // thrown before the try block, so in this case OnFileDownloaded is not raised and
+            // b_downloading stays true.
+            HttpWebResponse responseHtml;
+            try { responseHtml = (HttpWebResponse)requestHtml.GetResponse(); }
+            catch (WebException we) when ((we.Response as HttpWebResponse)?.StatusCode == HttpStatusCode.NotFound) { responseHtml = (HttpWebResponse)we.Response; }
+            using (responseHtml)
+                if (responseHtml.StatusCode == HttpStatusCode.NotFound)
+                    throw new DLFileNotFoundException();
 
             try
             {
@@ -64,11 +69,10 @@ namespace AIO_App.Droid
                 {
                     i_progress = e.ProgressPercentage;
                 };
-                // The target path travels with the WebClient so Completed can report it without
-                // shared state.
-                webClient.QueryString.Add("path", filename);
+                // The target path travels with the download as its user token, so Completed can
+                // report it without shared state.
                 // Returns at once; success or failure arrives later through Completed.
-                webClient.DownloadFileAsync(new Uri(url), filename);
+                webClient.DownloadFileAsync(new Uri(url), filename, filename);
             }
             catch (Exception) {
                 if (OnFileDownloaded != null)
@@ -99,12 +103,13 @@ namespace AIO_App.Droid
                 {
                     MainThread.BeginInvokeOnMainThread(() =>
                     {
-                        OnFileDownloaded(this, new DownloadEventArgs(true, (sender as WebClient).QueryString["path"]));
+                        OnFileDownloaded(this, new DownloadEventArgs(true, (string)e.UserState));
                     }); ;
 
                 }
             }
             // b_downloading stays true until the queue drops this download, so it is not started again.
+            (sender as WebClient).Dispose();
         }
     }
 }

@@ -102,6 +102,7 @@ public class ShopTests
 
         Assert.Empty(mvm.downloads);
         Assert.Empty(mvm.databaseModel.databases.DbList);
+        Assert.Throws<DLFileNotFoundException>(() => DependencyService.Get<IDownloadDB>(DependencyFetchTarget.NewInstance).DownloadFile("http://127.0.0.1:8765/EN_FR_Basic.zip"));
     }
 
     [Fact]
