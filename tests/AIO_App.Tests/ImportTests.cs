@@ -77,6 +77,21 @@ public class ImportTests
         Assert.IsType<ImportTabbedPage>(TestApp.Pages[^1]);
     }
 
+    [Fact]
+    public void ADatabaseFileThatCannotBeCreatedAlertsAndGivesTheFormBack()
+    {
+        var mvm = TestApp.Start();
+        Directory.CreateDirectory(Path.Combine(Databases, "Animals", "Animals.db"));
+        TestData.FillImport(mvm, "Animals", new[] { TestData.WriteFile("words.csv", Csv) });
+
+        Assert.Contains("ALERT " + Texts.alert_error + ": ", TestApp.Printed);
+        Assert.DoesNotContain(Texts.creation_success, TestApp.Printed);
+        var page = TestData.ImportPage(mvm);
+        Assert.True(page.FindByName<View>("selectionStack").IsVisible);
+        Assert.False(page.FindByName<View>("activityStack").IsVisible);
+        Assert.Empty(SettingsXml());
+    }
+
     // What the code moves: .db and .html stay in Library/Databases/<zip name>/, the css goes to
     // Library/img/css/<zip name>/, the icon to Library/img/icon/<zip name>/; the package's
     // settings.xml is gone.
@@ -121,13 +136,60 @@ public class ImportTests
         Assert.Contains("Hund@Pets", TestApp.Type(mvm, "Hund"));
     }
 
+    // A package without settings.xml, one whose dictionary lacks its database (the licence check
+    // fails) and one whose dictionary names no icon: each alerts, keeps the picked zip and gives
+    // the form back.
+    [Fact]
+    public void APackageThatCannotBeImportedAlertsKeepsTheZipAndGivesTheFormBack()
+    {
+        var mvm = TestApp.Start();
+        string folder = Directory.CreateTempSubdirectory("aio-zips-").FullName;
+        string noSettings = TestData.MakeZip(folder, "nosettings", new TestData.Dict("Pets", "Pets", "de.gif", "en.gif", "Active", ("Hund", "dog")));
+        string noDb = TestData.MakeZip(folder, "nodb", new TestData.Dict("Pets", "Pets", "de.gif", "en.gif", "Active", ("Hund", "dog")));
+        string noIcon = TestData.MakeZip(folder, "noicon", new TestData.Dict("Pets", "Pets", "de.gif", "en.gif", "Active", ("Hund", "dog")));
+        string settings = Path.Combine(folder, "settings.xml");
+        using (var package = new ICSharpCode.SharpZipLib.Zip.ZipFile(noIcon))
+        {
+            var databases = (Databases)new XmlSerializer(typeof(Databases)).Deserialize(package.GetInputStream(package.GetEntry("settings.xml")));
+            databases.DbList[0].Icon = null;
+            using (var writer = new StreamWriter(settings))
+                new XmlSerializer(typeof(Databases)).Serialize(writer, databases);
+        }
+        foreach (var (zip, remove, add) in new[] { (noSettings, "settings.xml", null), (noDb, "Pets.db", null), (noIcon, "settings.xml", settings) })
+        {
+            using var package = new ICSharpCode.SharpZipLib.Zip.ZipFile(zip);
+            package.BeginUpdate();
+            package.Delete(remove);
+            if (add != null)
+                package.Add(add, "settings.xml");
+            package.CommitUpdate();
+        }
+
+        foreach (var (zip, message) in new[] { (noSettings, Texts.error_import), (noDb, Texts.error_import_lic), (noIcon, Texts.error_import) })
+        {
+            var page = TestData.ImportPage(mvm);
+            Environment.SetEnvironmentVariable("ANDROID_PICK", zip);
+            TestApp.Tap(page, "FileSelectBtn");
+            int printed = TestApp.Printed.Length;
+            TestApp.Tap(page, "DBCreationBtn");
+            TestApp.WaitFor(() => TestApp.Printed.IndexOf("ALERT ", printed) >= 0, "the import's alert");
+
+            Assert.Equal("ALERT " + Texts.alert_error + ": " + message + "\n", TestApp.Printed.Substring(printed));
+            Assert.Single(Directory.GetFiles(Path.Combine(Microsoft.Maui.Storage.FileSystem.CacheDirectory, "picked"), Path.GetFileName(zip), SearchOption.AllDirectories));
+            Assert.True(page.FindByName<View>("selectionStack").IsVisible);
+            Assert.False(page.FindByName<View>("activityStack").IsVisible);
+            Assert.IsType<ImportTabbedPage>(TestApp.Pages[^1]);
+        }
+        Assert.Empty(SettingsXml());
+    }
+
     [Fact]
     public void ALicencedPackageImportedOfflineIsListedInactiveAndAsksForRegistration()
     {
         var mvm = TestApp.Start();
         string zip = TestData.MakeZip(Directory.CreateTempSubdirectory("aio-zips-").FullName, "birds", new TestData.Dict("Birds", "Birds", "de.gif", "en.gif", "AIOBIR", ("Adler", "<b>eagle</b>")));
         var page = ((ImportTabbedPage)TestApp.Pages[^1]).Children.OfType<OfflineImportPage>().Single();
-        Environment.SetEnvironmentVariable("ANDROID_PICK", zip);
+        Environment.SetEnvironmentVariable("ANDROID_PICK", zip + ":" + zip);
         TestApp.Tap(page, "FileSelectBtn");
         TestApp.Tap(page, "DBImportBtn");
         TestApp.WaitFor(() => TestApp.Popups.Any(p => p is RegisterListPopupPage), "the registration list");
@@ -138,5 +200,15 @@ public class ImportTests
         Assert.Equal(("Birds", "birds", false), (db.Name, db.Folder, db.Active));
         Assert.False(mvm.databaseModel.databases.DbList.Single().Active);
         Assert.Empty(mvm.databaseModel.SQLiteConnections);
+
+        // Imported again, the user keeps the earlier one: the page is ready for another pick.
+        TestApp.Tap(page, "ResetBtn");
+        Environment.SetEnvironmentVariable("ANDROID_ALERT_ANSWER", "cancel");
+        TestApp.Tap(page, "FileSelectBtn");
+        TestApp.Tap(page, "DBImportBtn");
+        Assert.Contains("ALERT " + Texts.alert_message + ": " + string.Format(Texts.creation_existingDB, "Birds" + Environment.NewLine), TestApp.Printed);
+        Assert.False(mvm.IsBusy);
+        Assert.True(page.FindByName<View>("selectionStack").IsVisible);
+        Assert.Single(SettingsXml());
     }
 }

@@ -132,5 +132,13 @@ public class SearchTests
         TestApp.Nav.PopAsync();
         TestApp.Settle();
         Assert.Equal(new[] { "Apfel@Alpha" }, TestApp.Searched(mvm, () => Menu(Main, Texts.search_clipboard)));
+
+        // With Alpha switched off, the picked phrase is searched again and nothing is opened.
+        mvm.databaseModel.databases.DbList.Single(d => d.Name == "Alpha").Active = false;
+        mvm.databaseModel.OpenConnections();
+        Menu(Main, Texts.menu_history);
+        TestApp.Settle();
+        Assert.Equal(new[] { "Haus@Beta", "Haustür@Beta" }, TestApp.Searched(mvm, () => TestData.TapRow<HistoryItem>(TestApp.Popups[^1], h => true)));
+        Assert.Single(TestApp.Pages);
     }
 }

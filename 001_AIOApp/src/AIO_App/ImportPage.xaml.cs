@@ -252,6 +252,9 @@ public partial class ImportPage : ContentPage
             catch (Exception dbe)
             {
                 await Application.Current.MainPage.DisplayAlert(AIO_AppMaui.Resources.Texts.alert_error, dbe.Message, AIO_AppMaui.Resources.Texts.alert_ok);
+                selectionStack.IsVisible = true;
+                activityStack.IsVisible = false;
+                return;
             }
 
             int i_rowUnderflow = 0;
@@ -397,9 +400,14 @@ public partial class ImportPage : ContentPage
                 connection.Dispose();
                 m_csvReader = null;
             }
-            catch
+            catch (Exception ex)
             {
-
+                connection.Close();
+                connection.Dispose();
+                await Application.Current.MainPage.DisplayAlert(AIO_AppMaui.Resources.Texts.alert_error, ex.Message, AIO_AppMaui.Resources.Texts.alert_ok);
+                selectionStack.IsVisible = true;
+                activityStack.IsVisible = false;
+                return;
             }
         }
         else // IS A ZIP-File
@@ -479,7 +487,7 @@ public partial class ImportPage : ContentPage
                 {
                     foreach (ZipEntry pzEntry in pzFile)
                     {
-                        var stream = pzFile.GetInputStream(pzEntry);
+                        using var stream = pzFile.GetInputStream(pzEntry);
                         if (pzEntry.IsFile)
                         {
                             byte[] buffer = new byte[4096];
@@ -514,10 +522,27 @@ public partial class ImportPage : ContentPage
 
             // Deserialize XML //
             var serializer = new XmlSerializer(typeof(Databases));
-            var fileStream = new FileStream(Path.Combine(str_thisFolder, "settings.xml"
-                ), FileMode.Open);
-            Databases databases = (Databases)serializer.Deserialize(fileStream);
-            fileStream.Close();
+            Databases databases = null;
+            try
+            {
+                using (var fileStream = new FileStream(Path.Combine(str_thisFolder, "settings.xml"
+                    ), FileMode.Open))
+                {
+                    databases = (Databases)serializer.Deserialize(fileStream);
+                }
+            }
+            catch
+            {
+                i_error = 1;
+            }
+            if (i_error == 1)
+            {
+                await Application.Current.MainPage.DisplayAlert(AIO_AppMaui.Resources.Texts.alert_error, AIO_AppMaui.Resources.Texts.error_import, AIO_AppMaui.Resources.Texts.alert_ok);
+                csvFullStack.IsVisible = true;
+                selectionStack.IsVisible = true;
+                activityStack.IsVisible = false;
+                return;
+            }
 
             i_error = 0;
             try
@@ -545,6 +570,10 @@ public partial class ImportPage : ContentPage
                     File.Delete(Path.Combine(str_thisFolder, file));
                 }
                 await Application.Current.MainPage.DisplayAlert(AIO_AppMaui.Resources.Texts.alert_error, AIO_AppMaui.Resources.Texts.error_import_lic, AIO_AppMaui.Resources.Texts.alert_ok);
+                csvFullStack.IsVisible = true;
+                selectionStack.IsVisible = true;
+                activityStack.IsVisible = false;
+                return;
             }
 
             // Move Everything Relevant to the Databases-Folder //           
@@ -630,7 +659,9 @@ public partial class ImportPage : ContentPage
                     File.Delete(Path.Combine(str_thisFolder, file));
                 }
                 await Application.Current.MainPage.DisplayAlert(AIO_AppMaui.Resources.Texts.alert_error, AIO_AppMaui.Resources.Texts.error_import, AIO_AppMaui.Resources.Texts.alert_ok);
-                File.Delete(str_filePath);
+                csvFullStack.IsVisible = true;
+                selectionStack.IsVisible = true;
+                activityStack.IsVisible = false;
                 return;
             }
             await Application.Current.MainPage.DisplayAlert(AIO_AppMaui.Resources.Texts.alert_success, AIO_AppMaui.Resources.Texts.creation_success, AIO_AppMaui.Resources.Texts.alert_ok);

@@ -144,6 +144,8 @@ public partial class OfflineImportPage : ContentPage
             else
             {
                 SelectedDBFileLbl.Text = Texts.import_noFile;
+                MVM.IsBusy = false;
+                selectionStack.IsVisible = true;
                 m_fileData = null;
                 return;
             }

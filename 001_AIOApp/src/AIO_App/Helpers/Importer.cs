@@ -29,8 +29,8 @@ namespace AIO_App.Helpers
         /// they are asked here (creation_existingDB) and a refusal ends the import.
         /// </param>
         /// <param name="b_keepZip">
-        /// The package is the user's own file and is kept when the import fails; otherwise it is
-        /// deleted then, as ImportPage does.
+        /// The package is the user's own file and is kept when the import fails, as ImportPage
+        /// does; otherwise (a downloaded package) it is deleted then.
         /// </param>
         /// <returns>Whether the dictionaries were imported.</returns>
         public async Task<bool> ImportZip(string zipPath, string zipFileName, bool b_replaceConfirmed, bool b_keepZip)

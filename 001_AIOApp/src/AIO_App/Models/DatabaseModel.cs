@@ -197,6 +197,7 @@ namespace AIO_App.Models
                             {
                                 this.SQLiteConnections[i].connection.Close();
                                 this.SQLiteConnections.RemoveAt(i);
+                                break;
                             }
                         }
                     }
@@ -415,7 +416,15 @@ namespace AIO_App.Models
 
                         if (!b_isOpen)
                         {
-                            this.SQLiteConnections.Add(new SQLiteDatabase(db.Name, db.DB, db.IconPath, new SQLiteConnection(IOPath.Combine(str_Path, db.Folder, db.DB + ".db"), true), db.Folder));
+                            try
+                            {
+                                this.SQLiteConnections.Add(new SQLiteDatabase(db.Name, db.DB, db.IconPath, new SQLiteConnection(IOPath.Combine(str_Path, db.Folder, db.DB + ".db"), true), db.Folder));
+                            }
+                            catch
+                            {
+                                // As when the connections are first opened, only this entry is switched off.
+                                db.Active = false;
+                            }
                         }
                     }
                 }
@@ -583,10 +592,7 @@ namespace AIO_App.Models
                 {
                     query = this.OrSearch(str_word);
                     var computedScrollTo = str_word.Split(' ');
-                    // Unlike the AND branch, the OR branch uses the first word without normalising
-                    // it, so the StartsWith check against the normalised result compares raw text
-                    // with normalised text.
-                    str_scrollto = computedScrollTo[0];
+                    str_scrollto = RemoveAccents(computedScrollTo[0]);
                 }
                 else
                 {
@@ -764,12 +770,12 @@ namespace AIO_App.Models
             List<uEnt> query;
             List<string> result_list = new();
 
-            try
+            foreach (var database in this.SQLiteConnections)
             {
-                foreach (var database in this.SQLiteConnections)
+                try
                 {
-                    // Throws if an open connection has no matching settings entry. The outer catch
-                    // then returns whatever entries were collected up to that point.
+                    // Throws if an open connection has no matching settings entry. The catch then
+                    // skips this database and the others are still looked up.
                     var o_database = this.databases.DbList.First(x => x.DB == database.str_Db);
 
                     query = database.connection.Query<uEnt>("select * from uEnt where k = ?", str_Term);
@@ -803,9 +809,9 @@ namespace AIO_App.Models
                         result_list.Add(tmpString);
                     }
                 }
-            }
-            catch
-            {
+                catch
+                {
+                }
             }
 
             return result_list;

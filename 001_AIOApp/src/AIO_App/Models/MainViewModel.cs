@@ -85,7 +85,7 @@ namespace AIO_App.Models
             }
             
             // The shop list is XML from the platform stream service, deserialized as ShopDBs.
-            var s = DependencyService.Get<IShopStrem>().Get();
+            using var s = DependencyService.Get<IShopStrem>().Get();
 			XmlSerializer serializer = new XmlSerializer(typeof(ShopDBs));
 			ShopDBs dbs = (ShopDBs)serializer.Deserialize(s);
 			// A German UI culture shows the "DE" shops. Every other culture shows the "EN" shops,
@@ -301,9 +301,13 @@ namespace AIO_App.Models
                 // assigned. The pending target is then cleared so later searches do not reuse it.
                 MainThread.BeginInvokeOnMainThread(() =>
                 {
-                    var item = SearchResults.Where(x => x.str_DBName == scrollToItem.str_DBName && x.str_Result == scrollToItem.str_Result).First();
-					lv1.ScrollTo(item, ScrollToPosition.Start, false);
-                    SearchResult_selectedItem = item;
+                    // A target that is not among the new results (its dictionary is off) is skipped.
+                    var item = SearchResults.Where(x => x.str_DBName == scrollToItem.str_DBName && x.str_Result == scrollToItem.str_Result).FirstOrDefault();
+                    if (item != null)
+                    {
+                        lv1.ScrollTo(item, ScrollToPosition.Start, false);
+                        SearchResult_selectedItem = item;
+                    }
 
                     databaseModel.SearchResult_ScrollToDestinationItem = null;
                 });
