@@ -144,9 +144,10 @@ public class ImportTests
     {
         var mvm = TestApp.Start();
         string folder = Directory.CreateTempSubdirectory("aio-zips-").FullName;
-        string noSettings = TestData.MakeZip(folder, "nosettings", new TestData.Dict("Pets", "Pets", "de.gif", "en.gif", "Active", ("Hund", "dog")));
-        string noDb = TestData.MakeZip(folder, "nodb", new TestData.Dict("Pets", "Pets", "de.gif", "en.gif", "Active", ("Hund", "dog")));
-        string noIcon = TestData.MakeZip(folder, "noicon", new TestData.Dict("Pets", "Pets", "de.gif", "en.gif", "Active", ("Hund", "dog")));
+        var pets = new TestData.Dict("Pets", "Pets", "de.gif", "en.gif", "Active", ("Hund", "dog"));
+        string noSettings = TestData.MakeZip(folder, "nosettings", pets);
+        string noDb = TestData.MakeZip(folder, "nodb", pets);
+        string noIcon = TestData.MakeZip(folder, "noicon", pets);
         string settings = Path.Combine(folder, "settings.xml");
         using (var package = new ICSharpCode.SharpZipLib.Zip.ZipFile(noIcon))
         {
