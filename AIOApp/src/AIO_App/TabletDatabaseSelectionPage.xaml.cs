@@ -24,7 +24,7 @@ public partial class TabletDatabaseSelectionPage : ContentPage
     private string str_srcFilter = "";
     private string str_tarFilter = "";
 
-    // The elements that InitializeComponent (.2) creates.
+    // The elements that InitializeComponent (TabletDatabaseSelectionPage.Layout.cs) creates.
     private ColumnDefinition column1, column2, col1, col2;
     private RowDefinition row0, row1, row2, row3, row4, row5, row6, row7, row8, row9, row10, row11;
     private Label TitleLbl, TitleLabel, srcLbl, tarLbl, FilterLbl;
