@@ -18,7 +18,7 @@ namespace AIO_App.Droid
 
             // Services are fetched through DependencyService, so each platform class must be
             // registered here before use.
-            DependencyService.Register<IShopStrem, ShopStream_Android>();
+            DependencyService.Register<IShopStream, ShopStream_Android>();
 
             DependencyService.Register<IBaseUrl, BaseUrl_Android>();
             DependencyService.Register<IBaseUrlImpressum, BaseUrlImpressum_Android>();

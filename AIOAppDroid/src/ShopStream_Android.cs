@@ -4,7 +4,7 @@ using System.IO;
 
 namespace AIO_App.Droid
 {
-    public class ShopStream_Android : IShopStrem
+    public class ShopStream_Android : IShopStream
     {
         public Stream Get()
         {

@@ -50,7 +50,7 @@ public class StartTests
     {
         TestApp.Start();
 
-        var shops = (ShopDBs)new System.Xml.Serialization.XmlSerializer(typeof(ShopDBs)).Deserialize(DependencyService.Get<IShopStrem>().Get());
+        var shops = (ShopDBs)new System.Xml.Serialization.XmlSerializer(typeof(ShopDBs)).Deserialize(DependencyService.Get<IShopStream>().Get());
         Assert.Contains(shops.shopDBs, s => s.Lang == "DE");
         Assert.Contains(shops.shopDBs, s => s.Lang == "EN");
         Assert.True(new Jaldevia.LicenseCryptLib.LicenseCryptImpl().ImportParameters(new StreamReader(DependencyService.Get<IPubKeyStream>().Get()).ReadToEnd()));

@@ -5,7 +5,7 @@ namespace AIO_App.Helpers
     /// <summary>
     /// The shop list ShopDB.xml.
     /// </summary>
-    public interface IShopStrem
+    public interface IShopStream
     {
         Stream Get();
     }

@@ -85,7 +85,7 @@ namespace AIO_App.Models
             }
             
             // The shop list is XML from the platform stream service, deserialized as ShopDBs.
-            using var s = DependencyService.Get<IShopStrem>().Get();
+            using var s = DependencyService.Get<IShopStream>().Get();
 			XmlSerializer serializer = new XmlSerializer(typeof(ShopDBs));
 			ShopDBs dbs = (ShopDBs)serializer.Deserialize(s);
 			// A German UI culture shows the "DE" shops. Every other culture shows the "EN" shops,
