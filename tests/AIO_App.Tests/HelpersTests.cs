@@ -6,7 +6,7 @@ using Xunit;
 
 namespace AIO_App.Tests;
 
-// The rules under the jobs that need no started app.
+// The helpers' rules that need no started app.
 public class HelpersTests
 {
     static List<List<string>> ReadAll(byte[] bytes, char separator, out Encoding encoding)

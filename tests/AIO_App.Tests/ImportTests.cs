@@ -6,7 +6,7 @@ using Xunit;
 
 namespace AIO_App.Tests;
 
-// J2 own dictionary from a CSV (ImportPage) and J3 dictionary packages (ImportPage's ZIP branch,
+// Own dictionaries from a CSV (ImportPage) and dictionary packages (ImportPage's ZIP branch,
 // OfflineImportPage through Importer).
 public class ImportTests
 {

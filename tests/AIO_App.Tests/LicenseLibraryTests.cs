@@ -3,7 +3,7 @@ using Xunit;
 
 namespace AIO_App.Tests;
 
-// J13: the licence library through its public classes.
+// The licence library through its public classes.
 public class LicenseLibraryTests
 {
     [Fact]

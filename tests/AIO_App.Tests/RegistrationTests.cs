@@ -7,7 +7,7 @@ using Xunit;
 
 namespace AIO_App.Tests;
 
-// J11 online and J12 offline registration of a downloaded dictionary whose licence needs it. No
+// Online and offline registration of a downloaded dictionary whose licence needs it. No
 // serial or activation file here passes the checks: the licence-server stand-in refuses, the SOAP
 // address is unreachable, and the activation files are wrong.
 public class RegistrationTests

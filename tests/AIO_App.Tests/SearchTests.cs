@@ -6,7 +6,7 @@ using Xunit;
 
 namespace AIO_App.Tests;
 
-// J4 search, J5 search options, J6 entries and links, J7 history and clipboard search, driven from
+// Search, search options, entries and links, history and clipboard search, driven from
 // MainPage's search bar, its results list, the toolbar and EntryPage.
 public class SearchTests
 {

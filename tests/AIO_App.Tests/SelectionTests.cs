@@ -7,7 +7,7 @@ using Xunit;
 
 namespace AIO_App.Tests;
 
-// J8 dictionary selection (phone and tablet page) and J9 language selection, opened from MainPage's
+// Dictionary selection (phone and tablet page) and language selection, opened from MainPage's
 // bottom bar as the user's taps do.
 public class SelectionTests
 {

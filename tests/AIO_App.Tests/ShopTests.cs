@@ -6,7 +6,7 @@ using Xunit;
 
 namespace AIO_App.Tests;
 
-// J10 the shop: the catalogue of the UI language, its filter, downloads from the local download
+// The shop: the catalogue of the UI language, its filter, downloads from the local download
 // server ($SHOP_DOWNLOAD_DIR served on the port that Assets/ShopDB.xml's links name) and the queue.
 public class ShopTests
 {

@@ -4,7 +4,7 @@ using Xunit;
 
 namespace AIO_App.Tests;
 
-// J1 start and J14 the Android services of the head, as MauiProgram registers them.
+// The start and the Android services of the head, as MauiProgram registers them.
 public class StartTests
 {
     [Fact]

@@ -1,5 +1,5 @@
 // Stand-in for the Java namespaces the Android head names: Java.IO.File (a path on the device, as
-// GetExternalFilesDir returns it), and Java.Lang and Java.Security.Cert, which 002 only imports with
+// GetExternalFilesDir returns it), and Java.Lang and Java.Security.Cert, which the head only imports with
 // `using` and uses nothing from; one small type each keeps those namespaces in existence.
 namespace Java.IO
 {
