@@ -263,7 +263,7 @@ public partial class ImportPage : ContentPage
             string? str_separator = SeperatorPicker.SelectedItem as string;
             if (str_separator != null && str_separator == "Tab")
             {
-                c_separator = Convert.ToChar(9);
+                c_separator = '\t';
             }
             else
             {
@@ -273,8 +273,8 @@ public partial class ImportPage : ContentPage
             // Read and parse CSV file //
             try
             {
-                Stream str_Stream = await m_fileData.OpenReadAsync();
-                m_csvReader = new CsvFileReader(str_Stream, encoding);
+                Stream csvStream = await m_fileData.OpenReadAsync();
+                m_csvReader = new CsvFileReader(csvStream, encoding);
             }
             catch
             {
@@ -363,9 +363,9 @@ public partial class ImportPage : ContentPage
                 MVM.databaseModel.AddNewDatabase(newDatabase);
 
                 // MOVE CSS-FILE //
-                string str_DbFolder = Path.Combine(str_docFolder, "..", "Library", "img");
-                if (!Directory.Exists(str_DbFolder)) { Directory.CreateDirectory(str_DbFolder); }
-                string str_CssFolder = Path.Combine(str_DbFolder, "css");
+                string str_ImgFolder = Path.Combine(str_docFolder, "..", "Library", "img");
+                if (!Directory.Exists(str_ImgFolder)) { Directory.CreateDirectory(str_ImgFolder); }
+                string str_CssFolder = Path.Combine(str_ImgFolder, "css");
                 if (!Directory.Exists(str_CssFolder)) { Directory.CreateDirectory(str_CssFolder); }
                 str_CssFolder = Path.Combine(str_CssFolder, str_generalName);
                 if (!Directory.Exists(str_CssFolder)) { Directory.CreateDirectory(str_CssFolder); }
@@ -382,7 +382,7 @@ public partial class ImportPage : ContentPage
                 }
 
                 // COPY ICON //
-                string str_IconFolder = Path.Combine(str_DbFolder, "icon");
+                string str_IconFolder = Path.Combine(str_ImgFolder, "icon");
                 if (!Directory.Exists(str_IconFolder)) { Directory.CreateDirectory(str_IconFolder); }
                 str_IconFolder = Path.Combine(str_IconFolder, str_generalName);
                 if (!Directory.Exists(str_IconFolder)) { Directory.CreateDirectory(str_IconFolder); }
@@ -578,9 +578,9 @@ public partial class ImportPage : ContentPage
 
             // Move Everything Relevant to the Databases-Folder //           
             // MOVE CSS-FILE //
-            string str_DbFolder = Path.Combine(str_docFolder, "..", "Library", "img");
-            if (!Directory.Exists(str_DbFolder)) { Directory.CreateDirectory(str_DbFolder); }
-            string str_CssFolder = Path.Combine(str_DbFolder, "css");
+            string str_ImgFolder = Path.Combine(str_docFolder, "..", "Library", "img");
+            if (!Directory.Exists(str_ImgFolder)) { Directory.CreateDirectory(str_ImgFolder); }
+            string str_CssFolder = Path.Combine(str_ImgFolder, "css");
             if (!Directory.Exists(str_CssFolder)) { Directory.CreateDirectory(str_CssFolder); }
             str_CssFolder = Path.Combine(str_CssFolder, m_fileData.FileName.Substring(0, m_fileData.FileName.LastIndexOf('.')));
             if (!Directory.Exists(str_CssFolder)) { Directory.CreateDirectory(str_CssFolder); }
@@ -598,7 +598,7 @@ public partial class ImportPage : ContentPage
             }
 
             // MOVE ICON //
-            string str_IconFolder = Path.Combine(str_DbFolder, "icon");
+            string str_IconFolder = Path.Combine(str_ImgFolder, "icon");
             if (!Directory.Exists(str_IconFolder)) { Directory.CreateDirectory(str_IconFolder); }
             str_IconFolder = Path.Combine(str_IconFolder, m_fileData.FileName.Substring(0, m_fileData.FileName.LastIndexOf('.')));
             if (!Directory.Exists(str_IconFolder)) { Directory.CreateDirectory(str_IconFolder); }
@@ -612,19 +612,19 @@ public partial class ImportPage : ContentPage
 
             if (b_hasImg)
             {
-                var list = Directory.GetFiles(Path.Combine(str_thisFolder, "img")).ToList();
-                foreach (var item in list)
+                var imgFiles = Directory.GetFiles(Path.Combine(str_thisFolder, "img")).ToList();
+                foreach (var item in imgFiles)
                 {
-                    if (File.Exists(Path.Combine(str_DbFolder, Path.GetFileName(item))))
+                    if (File.Exists(Path.Combine(str_ImgFolder, Path.GetFileName(item))))
                     {
-                        File.Delete(Path.Combine(str_DbFolder, Path.GetFileName(item)));
+                        File.Delete(Path.Combine(str_ImgFolder, Path.GetFileName(item)));
                     }
-                    File.Move(item, Path.Combine(str_DbFolder, Path.GetFileName(item)));
+                    File.Move(item, Path.Combine(str_ImgFolder, Path.GetFileName(item)));
                 }
-                var list2 = Directory.GetDirectories(Path.Combine(str_thisFolder, "img")).ToList();
-                foreach (var item in list2)
+                var imgFolders = Directory.GetDirectories(Path.Combine(str_thisFolder, "img")).ToList();
+                foreach (var item in imgFolders)
                 {
-                    MoveDirectory.MoveDir(item, Path.Combine(str_DbFolder, Path.GetFileName(item)));
+                    MoveDirectory.MoveDir(item, Path.Combine(str_ImgFolder, Path.GetFileName(item)));
                 }
                 Directory.Delete(Path.Combine(str_thisFolder, "img"));
             }
@@ -684,12 +684,12 @@ public partial class ImportPage : ContentPage
         // Refresh the previous Database Selection-Page with the Database List //              
        try {        
             if (DeviceInfo.Idiom == DeviceIdiom.Tablet) { 
-                var sspin = Application.Current.MainPage.Navigation.NavigationStack[Application.Current.MainPage.Navigation.NavigationStack.Count - 2] as TabletDatabaseSelectionPage;
-                sspin?.RefreshItemsSource(false, true, false); 
+                var selectionPage = Application.Current.MainPage.Navigation.NavigationStack[Application.Current.MainPage.Navigation.NavigationStack.Count - 2] as TabletDatabaseSelectionPage;
+                selectionPage?.RefreshItemsSource(false, true, false); 
             } 
             else { 
-                var sspin = Application.Current.MainPage.Navigation.NavigationStack[Application.Current.MainPage.Navigation.NavigationStack.Count - 2] as DatabaseSelectionPage;
-                sspin?.RefreshItemsSource(false); 
+                var selectionPage = Application.Current.MainPage.Navigation.NavigationStack[Application.Current.MainPage.Navigation.NavigationStack.Count - 2] as DatabaseSelectionPage;
+                selectionPage?.RefreshItemsSource(false); 
             }        
         } catch { }
         Settings.Current.b_DatabasesActiveOrExisting = true;
