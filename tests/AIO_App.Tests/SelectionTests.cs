@@ -54,7 +54,7 @@ public class SelectionTests
 
     static Page OpenDatabaseSelection()
     {
-        TestApp.TapView(TestApp.Pages[0].FindByName<Image>("firstLangEnabled"));
+        TestApp.TapView(TestApp.Pages[0].FindByName<Image>("DatabaseSelectionImage"));
         return TestApp.Pages[^1];
     }
 
@@ -109,7 +109,7 @@ public class SelectionTests
     {
         var mvm = StartWithTwo(tablet: false);
 
-        TestApp.TapView(TestApp.Pages[0].FindByName<Image>("secondLangDisabled"));
+        TestApp.TapView(TestApp.Pages[0].FindByName<Image>("LanguageSelectionImage"));
         var page = Assert.IsType<LanguageSelectionPage>(TestApp.Pages[^1]);
         page.FindByName<Switch>("FilterSwitch").IsToggled = true;
         TestApp.TapView(page.FindByName<StackLayout>("LanCell20"));

@@ -57,23 +57,23 @@ namespace AIO_App
 
             sb1.Placeholder = Texts.search_placeholder;
 
-            var d = new TapGestureRecognizer();
-            d.Tapped += LangTapped;
+            var languageTap = new TapGestureRecognizer();
+            languageTap.Tapped += LanguageSelectionTapped;
 
-            var d2 = new TapGestureRecognizer();
-            d2.Tapped += Lang2Tapped;
+            var databaseTap = new TapGestureRecognizer();
+            databaseTap.Tapped += DatabaseSelectionTapped;
 
 
             // The gear image opens database selection and the other image opens language
-            // selection; the handler names are crossed.
-            firstLangEnabled.GestureRecognizers.Add(d2);
-            secondLangDisabled.GestureRecognizers.Add(d);
+            // selection.
+            DatabaseSelectionImage.GestureRecognizers.Add(databaseTap);
+            LanguageSelectionImage.GestureRecognizers.Add(languageTap);
 
 
 
             bool isTablet = DeviceInfo.Idiom == DeviceIdiom.Tablet;
             // Language selection is only reachable from this page on phones.
-            secondLangDisabled.IsVisible = !isTablet;
+            LanguageSelectionImage.IsVisible = !isTablet;
 
 
             if (!isTablet) //Phone
@@ -126,16 +126,16 @@ namespace AIO_App
             // Every tapped result is saved to history along with the search text that produced it.
             History.AddToHistory(new HistoryItem(e.Item as SearchResult, sb1.Text, true, false, null));
         }
-        private void LangTapped(object sender, EventArgs e)
+        private void LanguageSelectionTapped(object sender, EventArgs e)
         {
-            Application.Current.MainPage.Navigation.PushAsync(new LanguageSelectionPage((Application.Current as App).BindingContext as MainViewModel));
+            Application.Current.MainPage.Navigation.PushAsync(new LanguageSelectionPage(Application.Current.BindingContext as MainViewModel));
         }
-        private void Lang2Tapped(object sender, EventArgs e)
+        private void DatabaseSelectionTapped(object sender, EventArgs e)
         {
             if (DeviceInfo.Idiom == DeviceIdiom.Tablet)
-                Application.Current.MainPage.Navigation.PushAsync(new TabletDatabaseSelectionPage((Application.Current as App).BindingContext as MainViewModel));
+                Application.Current.MainPage.Navigation.PushAsync(new TabletDatabaseSelectionPage(Application.Current.BindingContext as MainViewModel));
             else
-                Application.Current.MainPage.Navigation.PushAsync(new DatabaseSelectionPage((Application.Current as App).BindingContext as MainViewModel));
+                Application.Current.MainPage.Navigation.PushAsync(new DatabaseSelectionPage(Application.Current.BindingContext as MainViewModel));
 
         }
 
