@@ -129,10 +129,10 @@ public partial class LanguageSelectionPage : ContentPage
         {
             for (int i = 1; i < LVM.LanguageList.Count + 1; i++)
             {
-                Frame LanPair = (this.FindByName<StackLayout>("LanCell" + i + "0") as StackLayout).Parent as Frame;
-                if (LanPair.BackgroundColor == Colors.Green && LanPair != ClickedFrame)
+                Frame LanFrame = this.FindByName<StackLayout>("LanCell" + i + "0").Parent as Frame;
+                if (LanFrame.BackgroundColor == Colors.Green && LanFrame != ClickedFrame)
                 {
-                    LanPair.BackgroundColor = null;
+                    LanFrame.BackgroundColor = null;
                 }
             }
         }
@@ -144,13 +144,13 @@ public partial class LanguageSelectionPage : ContentPage
             {
                 // The image file name is the language key and must equal the s_path assigned in
                 // the constructor, because DBExists and the Select calls are given these values.
-                str_srcFilter = (((ClickedFrame.Content as StackLayout).Children[0] as Image).Source as FileImageSource).File.ToString();
+                str_srcFilter = (((ClickedFrame.Content as StackLayout).Children[0] as Image).Source as FileImageSource).File;
             }
             else
             {
                 // In multi mode a tap toggles membership. Add and Remove stay paired because the
                 // colour flips on every tap.
-                ActiveSrcLangList.Add((((ClickedFrame.Content as StackLayout).Children[0] as Image).Source as FileImageSource).File.ToString());
+                ActiveSrcLangList.Add((((ClickedFrame.Content as StackLayout).Children[0] as Image).Source as FileImageSource).File);
             }
         }
         else
@@ -162,7 +162,7 @@ public partial class LanguageSelectionPage : ContentPage
             }
             else
             {
-                ActiveSrcLangList.Remove((((ClickedFrame.Content as StackLayout).Children[0] as Image).Source as FileImageSource).File.ToString());
+                ActiveSrcLangList.Remove((((ClickedFrame.Content as StackLayout).Children[0] as Image).Source as FileImageSource).File);
             }
         }
     }
@@ -187,10 +187,10 @@ public partial class LanguageSelectionPage : ContentPage
         {
             for (int i = 1; i < LVM.LanguageList.Count + 1; i++)
             {
-                Frame LanPair = (this.FindByName<StackLayout>("LanCell" + i + "1") as StackLayout).Parent as Frame;
-                if (LanPair.BackgroundColor == Colors.Green && LanPair != ClickedFrame)
+                Frame LanFrame = this.FindByName<StackLayout>("LanCell" + i + "1").Parent as Frame;
+                if (LanFrame.BackgroundColor == Colors.Green && LanFrame != ClickedFrame)
                 {
-                    LanPair.BackgroundColor = null;
+                    LanFrame.BackgroundColor = null;
                 }
             }
         }
@@ -200,11 +200,11 @@ public partial class LanguageSelectionPage : ContentPage
             ClickedFrame.BackgroundColor = Colors.Green;
             if (b_langFilter)
             {
-                str_tarFilter = (((ClickedFrame.Content as StackLayout).Children[0] as Image).Source as FileImageSource).File.ToString();
+                str_tarFilter = (((ClickedFrame.Content as StackLayout).Children[0] as Image).Source as FileImageSource).File;
             }
             else
             {
-                ActiveTarLangList.Add((((ClickedFrame.Content as StackLayout).Children[0] as Image).Source as FileImageSource).File.ToString());
+                ActiveTarLangList.Add((((ClickedFrame.Content as StackLayout).Children[0] as Image).Source as FileImageSource).File);
             }
         }
         else
@@ -216,7 +216,7 @@ public partial class LanguageSelectionPage : ContentPage
             }
             else
             {
-                ActiveTarLangList.Remove((((ClickedFrame.Content as StackLayout).Children[0] as Image).Source as FileImageSource).File.ToString());
+                ActiveTarLangList.Remove((((ClickedFrame.Content as StackLayout).Children[0] as Image).Source as FileImageSource).File);
             }
         }
 
@@ -249,15 +249,15 @@ public partial class LanguageSelectionPage : ContentPage
         // remove selection
         for (int i = 1; i < LVM.LanguageList.Count + 1; i++)
         {
-            Frame LanPair = (this.FindByName<StackLayout>("LanCell" + i + "0") as StackLayout).Parent as Frame;
-            if (LanPair.BackgroundColor == Colors.Green)
+            Frame LanFrame = this.FindByName<StackLayout>("LanCell" + i + "0").Parent as Frame;
+            if (LanFrame.BackgroundColor == Colors.Green)
             {
-                LanPair.BackgroundColor = null;
+                LanFrame.BackgroundColor = null;
             }
-            LanPair = (this.FindByName<StackLayout>("LanCell" + i + "1") as StackLayout).Parent as Frame;
-            if (LanPair.BackgroundColor == Colors.Green)
+            LanFrame = this.FindByName<StackLayout>("LanCell" + i + "1").Parent as Frame;
+            if (LanFrame.BackgroundColor == Colors.Green)
             {
-                LanPair.BackgroundColor = null;
+                LanFrame.BackgroundColor = null;
             }
         }
     }

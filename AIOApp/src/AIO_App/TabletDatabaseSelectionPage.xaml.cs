@@ -212,11 +212,11 @@ public partial class TabletDatabaseSelectionPage : ContentPage
 
         viewCell.ContextActions.Clear();
 
-        MenuItem curMenuItemCopy = new MenuItem();
-        curMenuItemCopy.Text = AIO_AppMaui.Resources.Texts.dbselection_impressum;
-        curMenuItemCopy.Command = new Command((object item) => { this.ImpressumItem_Clicked(item); });
-        curMenuItemCopy.CommandParameter = viewCell.BindingContext;
-        viewCell.ContextActions.Add(curMenuItemCopy);
+        MenuItem curMenuItemImpressum = new MenuItem();
+        curMenuItemImpressum.Text = AIO_AppMaui.Resources.Texts.dbselection_impressum;
+        curMenuItemImpressum.Command = new Command((object item) => { this.ImpressumItem_Clicked(item); });
+        curMenuItemImpressum.CommandParameter = viewCell.BindingContext;
+        viewCell.ContextActions.Add(curMenuItemImpressum);
 
         // The alter entry is offered only for databases that allow it; impressum and delete are
         // always present.
@@ -238,8 +238,7 @@ public partial class TabletDatabaseSelectionPage : ContentPage
 
     private void TapGestureRecognizer_SrcTapped(object sender, EventArgs e)
     {
-        StackLayout curSelItem = (sender as StackLayout);
-        Frame curActiveFrame = curSelItem.Parent as Frame;
+        Frame curActiveFrame = (sender as StackLayout).Parent as Frame;
 
         // A LightGray frame is ignored on tap, so it can never be selected or cleared here.
         if ((curActiveFrame.BackgroundColor == Colors.LightGray)) return;
@@ -270,11 +269,11 @@ public partial class TabletDatabaseSelectionPage : ContentPage
             {
                 // The image file name of the flag is the language key compared against
                 // Database.SourceLan and TargetLan.
-                this.str_srcFilter = ((((curActiveFrame.Content as StackLayout).Children[0] as Image)).Source as FileImageSource).File.ToString();
+                this.str_srcFilter = (((curActiveFrame.Content as StackLayout).Children[0] as Image).Source as FileImageSource).File;
             }
             else
             {
-                this.ActiveSrcLangList.Add(((((curActiveFrame.Content as StackLayout).Children[0] as Image)).Source as FileImageSource).File.ToString());
+                this.ActiveSrcLangList.Add((((curActiveFrame.Content as StackLayout).Children[0] as Image).Source as FileImageSource).File);
             }
         }
         else
@@ -287,7 +286,7 @@ public partial class TabletDatabaseSelectionPage : ContentPage
             }
             else
             {
-                ActiveSrcLangList.Remove(((((curActiveFrame.Content as StackLayout).Children[0] as Image)).Source as FileImageSource).File.ToString());
+                ActiveSrcLangList.Remove((((curActiveFrame.Content as StackLayout).Children[0] as Image).Source as FileImageSource).File);
             }
         }
 
@@ -318,8 +317,7 @@ public partial class TabletDatabaseSelectionPage : ContentPage
 
     private void TapGestureRecognizer_TarTapped(object sender, EventArgs e)
     {
-        StackLayout curSelItem = (sender as StackLayout);
-        Frame curActiveFrame = curSelItem.Parent as Frame;
+        Frame curActiveFrame = (sender as StackLayout).Parent as Frame;
 
         if ((curActiveFrame.BackgroundColor == Colors.LightGray)) return;
 
@@ -343,11 +341,11 @@ public partial class TabletDatabaseSelectionPage : ContentPage
 
             if (this.b_langFilter)
             {
-                this.str_tarFilter = ((((curActiveFrame.Content as StackLayout).Children[0] as Image)).Source as FileImageSource).File.ToString();
+                this.str_tarFilter = (((curActiveFrame.Content as StackLayout).Children[0] as Image).Source as FileImageSource).File;
             }
             else
             {
-                this.ActiveTarLangList.Add(((((curActiveFrame.Content as StackLayout).Children[0] as Image)).Source as FileImageSource).File.ToString());
+                this.ActiveTarLangList.Add((((curActiveFrame.Content as StackLayout).Children[0] as Image).Source as FileImageSource).File);
             }
         }
         else
@@ -360,7 +358,7 @@ public partial class TabletDatabaseSelectionPage : ContentPage
             }
             else
             {
-                this.ActiveTarLangList.Remove(((((curActiveFrame.Content as StackLayout).Children[0] as Image)).Source as FileImageSource).File.ToString());
+                this.ActiveTarLangList.Remove((((curActiveFrame.Content as StackLayout).Children[0] as Image).Source as FileImageSource).File);
             }
         }
 
