@@ -46,7 +46,7 @@ public partial class DatabaseSelectionPage
         TitleLbl.Text = Texts.dbselection_title;
 
         ToolbarItems.Add(new ToolbarItem { Text = Texts.menu_help, Priority = 0, Order = ToolbarItemOrder.Primary });
-        ((MenuItem)ToolbarItems.ElementAt(0)).Clicked += OpenHelp;
+        ToolbarItems.ElementAt(0).Clicked += OpenHelp;
 
         // The filter row is hidden only when neither language filter is set. An unset side shows
         // the placeholder rectangle instead of a flag.
@@ -93,9 +93,9 @@ public partial class DatabaseSelectionPage
     }
 
     /// <summary>
-    /// Refreshes listview ItemSource
+    /// Refreshes the ListView's ItemsSource
     /// </summary>
-    public void RefreshItemsSource(Boolean onAppering = false)
+    public void RefreshItemsSource(Boolean b_firstLoad = false)
     {
         // The list holds clones, so switch toggles never reach the main list until Apply copies
         // them back. Leaving the page without Apply discards every change.
@@ -103,7 +103,7 @@ public partial class DatabaseSelectionPage
 
         // Filter values are read from settings only on the first load. Later refreshes, such as
         // after a delete, reuse the values captured here.
-        if (onAppering)
+        if (b_firstLoad)
         {
             str_srcFilter = Settings.Current.str_SrcLangFilter;
             str_tarFilter = Settings.Current.str_TarLangFilter;
@@ -264,7 +264,7 @@ public partial class DatabaseSelectionPage
     }
 
     /// <summary>
-    /// ViewCel Context Actions
+    /// ViewCell Context Actions
     /// </summary>
     /// <param name="sender"></param>
     /// <param name="e"></param>

@@ -69,8 +69,6 @@ public partial class DownloadPopupPage : PopupPage
                 e.Cancel = true;
             }
         };
-        var orientation = DeviceDisplay.Current.MainDisplayInfo.Orientation;
-        return;
     }
 
     public void SwitchDL(bool b_toDL)

@@ -204,8 +204,8 @@ public partial class EntryPage : ToolBarPresetsPage
     {
         int jump;
         // The step size is 15 results on phones and 30 on other devices.
-        if (DeviceInfo.Idiom == DeviceIdiom.Phone) jump = int.Parse("15");
-        else jump = int.Parse("30");
+        if (DeviceInfo.Idiom == DeviceIdiom.Phone) jump = 15;
+        else jump = 30;
         // The return value of SetMainPageAndViewModel is ignored here, so mvm can still be null on
         // the next line.
         if (mvm == null) SetMainPageAndViewModel();
@@ -228,8 +228,8 @@ public partial class EntryPage : ToolBarPresetsPage
     void TappedRight(object sender, EventArgs e)
     {
         int jump;
-        if (DeviceInfo.Idiom == DeviceIdiom.Phone) jump = int.Parse("15");
-        else jump = int.Parse("30");
+        if (DeviceInfo.Idiom == DeviceIdiom.Phone) jump = 15;
+        else jump = 30;
         if (mvm == null) SetMainPageAndViewModel();
         if (mvm.SearchResults.Count == 0) return;
 

@@ -26,7 +26,7 @@ public partial class ImportTabbedPage : Microsoft.Maui.Controls.TabbedPage
         Children.Add(new OfflineImportPage(MVM));
         
         BarBackgroundColor = Color.FromArgb("#751742");
-        BarTextColor = Color.FromArgb("#ffffff");
+        BarTextColor = Colors.White;
 
     }
 }
