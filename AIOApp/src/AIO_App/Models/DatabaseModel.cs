@@ -585,14 +585,12 @@ namespace AIO_App.Models
                 if (b_and && str_word.Contains(' '))
                 {
                     query = this.AndSearch(str_word);
-                    var computedScrollTo = str_word.Split(' ');
-                    str_scrollto = RemoveAccents(computedScrollTo[0]);
+                    str_scrollto = RemoveAccents(str_word.Split(' ')[0]);
                 }
                 else if (b_or && str_word.Contains(' '))
                 {
                     query = this.OrSearch(str_word);
-                    var computedScrollTo = str_word.Split(' ');
-                    str_scrollto = RemoveAccents(computedScrollTo[0]);
+                    str_scrollto = RemoveAccents(str_word.Split(' ')[0]);
                 }
                 else
                 {
@@ -633,12 +631,12 @@ namespace AIO_App.Models
             ObservableCollection<SearchResult> sR = new ObservableCollection<SearchResult>();
             var query = new List<uKey>();
 
-            bool b_test = false;
+            bool b_substringSearch = false;
             // A leading '%' or '*' asks for a substring search; it is dropped before normalisation,
             // which would keep it as a literal character.
             if (str_word.StartsWith("%") || str_word.StartsWith("*"))
             {
-                b_test = true;
+                b_substringSearch = true;
                 str_word = str_word.Substring(1);
             }
 
@@ -664,7 +662,7 @@ namespace AIO_App.Models
                         "%$" + str_word + "$%",
                         "%$" + str_word);
                 else
-                    if (db.b_WildcardSearch || b_test)
+                    if (db.b_WildcardSearch || b_substringSearch)
                     query = db.connection.Query<uKey>("select * from uKey where n like ?", "%" + str_word + "%");
                 else
                     query = db.connection.Query<uKey>("select * from uKey where n like ?", str_word + "%");
@@ -729,7 +727,7 @@ namespace AIO_App.Models
                 operateResults = new ObservableCollection<SearchResult>(operateResults.Where(x => x.str_NormResult.Contains(strarr_searchWords[i])));
             }
 
-            return (operateResults);
+            return operateResults;
         }
 
         public string RemoveAccents(string text)
@@ -850,7 +848,7 @@ namespace AIO_App.Models
                             tmpString = s.t;
                         }
 
-                        tmpString = "<img src=\"" + @o_database.IconPath + "\"  width=\"24\" height=\"24\" style=\"vertical-align:middle; padding-right:5px\">" + tmpString;
+                        tmpString = "<img src=\"" + o_database.IconPath + "\"  width=\"24\" height=\"24\" style=\"vertical-align:middle; padding-right:5px\">" + tmpString;
                         result_list.Add(tmpString);
                     }
                 }
@@ -883,8 +881,7 @@ namespace AIO_App.Models
             if (query == null || query.Count == 0)
                 if (!searchResult.str_Result.Contains("%"))
                 {
-                    string test = "%" + temp_Result + "%";
-                    query = this.SQLiteConnections.First(x => x.str_Name == searchResult.str_DBName).connection.Query<uEnt>("select * from uEnt where k = ?", test);
+                    query = this.SQLiteConnections.First(x => x.str_Name == searchResult.str_DBName).connection.Query<uEnt>("select * from uEnt where k = ?", "%" + temp_Result + "%");
                 }
 
             foreach (var s in query)
@@ -900,7 +897,7 @@ namespace AIO_App.Models
                 {
                     tmpString = s.t;
                 }
-                tmpString = "<img src=\"" + @searchResult.str_HTMLIconPath + "\"  width=\"24\" height=\"24\" style=\"vertical-align:middle; padding-right:5px\">" + tmpString;
+                tmpString = "<img src=\"" + searchResult.str_HTMLIconPath + "\"  width=\"24\" height=\"24\" style=\"vertical-align:middle; padding-right:5px\">" + tmpString;
                 results.Add(tmpString);
             }
             results.Add("</body></html>");

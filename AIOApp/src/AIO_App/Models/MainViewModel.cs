@@ -61,22 +61,22 @@ namespace AIO_App.Models
 			{
 				if (Application.Current.RequestedTheme == AppTheme.Dark)
 				{
-					TextColor = Microsoft.Maui.Graphics.Color.FromArgb("a9a9a9");
-					BackgroundColor = Microsoft.Maui.Graphics.Color.FromArgb("000000");
+					TextColor = Colors.DarkGray;
+					BackgroundColor = Colors.Black;
 					ListColor = Microsoft.Maui.Graphics.Color.FromArgb("1C1C1E");
 				}
 				else
 				{
-					TextColor = Microsoft.Maui.Graphics.Color.FromArgb("000000");
-					BackgroundColor = Microsoft.Maui.Graphics.Color.FromArgb("FFFFFF");
-					ListColor = Microsoft.Maui.Graphics.Color.FromArgb("FFFFFF");
+					TextColor = Colors.Black;
+					BackgroundColor = Colors.White;
+					ListColor = Colors.White;
 				}
 			}
 			else
 			{
-				TextColor = Microsoft.Maui.Graphics.Color.FromArgb("000000");
-				BackgroundColor = Microsoft.Maui.Graphics.Color.FromArgb("FFFFFF");
-				ListColor = Microsoft.Maui.Graphics.Color.FromArgb("FFFFFF");
+				TextColor = Colors.Black;
+				BackgroundColor = Colors.White;
+				ListColor = Colors.White;
 			}
 
 			if (registerPopupPage != null)
@@ -85,9 +85,9 @@ namespace AIO_App.Models
             }
             
             // The shop list is XML from the platform stream service, deserialized as ShopDBs.
-            using var s = DependencyService.Get<IShopStream>().Get();
+            using var shopStream = DependencyService.Get<IShopStream>().Get();
 			XmlSerializer serializer = new XmlSerializer(typeof(ShopDBs));
-			ShopDBs dbs = (ShopDBs)serializer.Deserialize(s);
+			ShopDBs dbs = (ShopDBs)serializer.Deserialize(shopStream);
 			// A German UI culture shows the "DE" shops. Every other culture shows the "EN" shops,
 			// sorted by name.
 			if (System.Globalization.CultureInfo.CurrentUICulture.TwoLetterISOLanguageName.ToLower() == "de")
@@ -99,10 +99,10 @@ namespace AIO_App.Models
 				Shops = new(dbs.shopDBs.Where(x => x.Lang == "EN").OrderBy(y => y.Name));
 			}
 			// Each shop carries its own colors, so they are copied from the theme chosen above.
-			foreach (ShopDB s1 in Shops)
+			foreach (ShopDB shop in Shops)
 			{
-				s1.BackColor = ListColor; 
-				s1.TxtColor = TextColor;
+				shop.BackColor = ListColor; 
+				shop.TxtColor = TextColor;
 			}
 		}
 
@@ -164,21 +164,21 @@ namespace AIO_App.Models
 
 		public DatabaseModel databaseModel;
 
-        private SearchResult SearchResult_SelectedItem;
+        private SearchResult searchResult_selectedItem;
 		public SearchResult SearchResult_selectedItem
 		{
-			get => SearchResult_SelectedItem;
+			get => searchResult_selectedItem;
 			set
 			{
 				// Setting the same item again does nothing. Setting null clears the selection
 				// without opening anything.
-				if (value == SearchResult_SelectedItem)
+				if (value == searchResult_selectedItem)
 					return;
 				else
 				{
-					SetProperty(ref SearchResult_SelectedItem, value);
-					if (SearchResult_SelectedItem == null) return;
-                    EntrySelectedCommand.Execute(SearchResult_SelectedItem);
+					SetProperty(ref searchResult_selectedItem, value);
+					if (searchResult_selectedItem == null) return;
+                    EntrySelectedCommand.Execute(searchResult_selectedItem);
                 }
 			}
 		}
@@ -201,9 +201,9 @@ namespace AIO_App.Models
 			int int_EntriesPerPage;
 			// Page size is 15 entries on a phone and 30 on other devices.
 			if (DeviceInfo.Idiom == DeviceIdiom.Phone)
-				int_EntriesPerPage = int.Parse("15");
+				int_EntriesPerPage = 15;
 			else
-				int_EntriesPerPage = int.Parse("30");
+				int_EntriesPerPage = 30;
 
 			int intIndex = searchResults.IndexOf(searchResult_currentSelectedItem);
 			List<string> Res = new List<string>();
@@ -292,8 +292,7 @@ namespace AIO_App.Models
             // the setter again.
             lv1.SelectedItem = null;
 
-            ObservableCollection<SearchResult> _rawResults = await databaseModel.Search(str_Search, Settings.Current.b_SearchAnd, Settings.Current.b_SearchOr);
-			SearchResults = new(_rawResults);
+            SearchResults = new(await databaseModel.Search(str_Search, Settings.Current.b_SearchAnd, Settings.Current.b_SearchOr));
 
             if (scrollToItem != null && SearchResults.Count > 0)
             {
@@ -441,16 +440,16 @@ namespace AIO_App.Models
         private async void OnFileDownloadedAsync(object? sender, DownloadEventArgs e)
         {
             // Finished files are matched to queue entries by the last '/' segment, the file name.
-            string str_Path = e.Path.Split('/').Last();
-            if (!downloads.Any(x => x.Key.Split('/').Last() == str_Path)) return;
+            string str_FileName = e.Path.Split('/').Last();
+            if (!downloads.Any(x => x.Key.Split('/').Last() == str_FileName)) return;
 
             if (e.FileSaved)
             {
                 Importer importer = new Importer(this);
-                bool b = await importer.ImportZip(e.Path, e.Path.Split('/').Last(), true, false);
+                bool b_imported = await importer.ImportZip(e.Path, e.Path.Split('/').Last(), true, false);
                 // The popup is closed and the app navigates back only when this was the last
                 // queued download and its import succeeded.
-                if (b && downloads.Count == 1)
+                if (b_imported && downloads.Count == 1)
                 {
 
                     if (MopupService.Instance.PopupStack.Count > 0)
@@ -482,7 +481,7 @@ namespace AIO_App.Models
                                     // The database folder is the file name without its extension,
                                     // so "abc.zip" matches the folder "abc", and that database is
                                     // activated.
-                                    if (db.Folder == str_Path.Substring(0, str_Path.LastIndexOf('.')))
+                                    if (db.Folder == str_FileName.Substring(0, str_FileName.LastIndexOf('.')))
                                     {
                                         db.Active = true;
                                     }
@@ -507,7 +506,7 @@ namespace AIO_App.Models
                 }
                 // The finished entry is removed, then the first two remaining entries are started
                 // if they are not already running. This keeps two downloads running.
-                downloads.Remove(downloads.Where(x => x.Key.Split('/').Last() == str_Path).First());
+                downloads.Remove(downloads.Where(x => x.Key.Split('/').Last() == str_FileName).First());
                 if (downloads.Count > 0)
                 {
                     if (!downloads[0].Value.b_downloading)
@@ -530,7 +529,7 @@ namespace AIO_App.Models
             else
             {
                 // A failed save removes the entry, switches the popup back and shows an error.
-                downloads.Remove(downloads.Where(x => x.Key.Split('/').Last() == str_Path).First());
+                downloads.Remove(downloads.Where(x => x.Key.Split('/').Last() == str_FileName).First());
                 try 
                 {
                     (MopupService.Instance.PopupStack[MopupService.Instance.PopupStack.Count - 1] as DownloadPopupPage).SwitchDL(false);

@@ -48,19 +48,19 @@ namespace AIO_App.Models
             {
                 if (Application.Current.RequestedTheme == AppTheme.Dark)
                 {
-                    TextColor = Microsoft.Maui.Graphics.Color.FromArgb("a9a9a9");
-                    BackgroundColor = Microsoft.Maui.Graphics.Color.FromArgb("000000");
+                    TextColor = Colors.DarkGray;
+                    BackgroundColor = Colors.Black;
                 }
                 else
                 {
-                    TextColor = Microsoft.Maui.Graphics.Color.FromArgb("000000");
-                    BackgroundColor = Microsoft.Maui.Graphics.Color.FromArgb("FFFFFF");
+                    TextColor = Colors.Black;
+                    BackgroundColor = Colors.White;
                 }
             }
             else
             {
-                TextColor = Microsoft.Maui.Graphics.Color.FromArgb("000000");
-                BackgroundColor = Microsoft.Maui.Graphics.Color.FromArgb("FFFFFF");
+                TextColor = Colors.Black;
+                BackgroundColor = Colors.White;
             }
         }
 
