@@ -39,17 +39,17 @@ namespace AIO_App.Droid
             Directory.CreateDirectory(downloadPath);
 
             // A HEAD request checks that the file exists without fetching its body.
-            var requestHtml = (HttpWebRequest)HttpWebRequest.Create(url);
-            requestHtml.Method = "HEAD";
+            var headRequest = (HttpWebRequest)HttpWebRequest.Create(url);
+            headRequest.Method = "HEAD";
 
             // A not-found answer comes as a WebException that carries the response. This is
             // thrown before the try block, so in this case OnFileDownloaded is not raised and
             // b_downloading stays true.
-            HttpWebResponse responseHtml;
-            try { responseHtml = (HttpWebResponse)requestHtml.GetResponse(); }
-            catch (WebException we) when ((we.Response as HttpWebResponse)?.StatusCode == HttpStatusCode.NotFound) { responseHtml = (HttpWebResponse)we.Response; }
-            using (responseHtml)
-                if (responseHtml.StatusCode == HttpStatusCode.NotFound)
+            HttpWebResponse headResponse;
+            try { headResponse = (HttpWebResponse)headRequest.GetResponse(); }
+            catch (WebException we) when ((we.Response as HttpWebResponse)?.StatusCode == HttpStatusCode.NotFound) { headResponse = (HttpWebResponse)we.Response; }
+            using (headResponse)
+                if (headResponse.StatusCode == HttpStatusCode.NotFound)
                     throw new DLFileNotFoundException();
 
             try
@@ -58,10 +58,10 @@ namespace AIO_App.Droid
 
                 // The local name is the last segment of the URL, so a later download of the same
                 // name overwrites the earlier file.
-                string filename = Path.Combine(downloadPath, Path.GetFileName(url));
+                string filePath = Path.Combine(downloadPath, Path.GetFileName(url));
 
-                if (File.Exists(filename))
-                    File.Delete(filename);
+                if (File.Exists(filePath))
+                    File.Delete(filePath);
 
 
                 webClient.DownloadFileCompleted += new AsyncCompletedEventHandler(Completed);
@@ -72,7 +72,7 @@ namespace AIO_App.Droid
                 // The target path travels with the download as its user token, so Completed can
                 // report it without shared state.
                 // Returns at once; success or failure arrives later through Completed.
-                webClient.DownloadFileAsync(new Uri(url), filename, filename);
+                webClient.DownloadFileAsync(new Uri(url), filePath, filePath);
             }
             catch (Exception) {
                 if (OnFileDownloaded != null)
@@ -104,7 +104,7 @@ namespace AIO_App.Droid
                     MainThread.BeginInvokeOnMainThread(() =>
                     {
                         OnFileDownloaded(this, new DownloadEventArgs(true, (string)e.UserState));
-                    }); ;
+                    });
 
                 }
             }
