@@ -446,7 +446,7 @@ namespace AIO_App.Models
             if (e.FileSaved)
             {
                 Importer importer = new Importer(this);
-                bool b_imported = await importer.ImportZip(e.Path, e.Path.Split('/').Last(), true, false);
+                bool b_imported = await importer.ImportZip(e.Path, str_FileName, true, false);
                 // The popup is closed and the app navigates back only when this was the last
                 // queued download and its import succeeded.
                 if (b_imported && downloads.Count == 1)
